@@ -1,0 +1,18 @@
+namespace FTPSession.My {
+    [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "9.0.0.0")]
+    [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Advanced)]
+    internal sealed class MySettings : System.Configuration.ApplicationSettingsBase {
+        
+        private static MySettings defaultInstance = (MySettings)System.Configuration.SettingsBase.Synchronized(new MySettings());
+        
+        [System.Diagnostics.DebuggerNonUserCode]
+        public MySettings() {
+        }
+        
+        public static MySettings Default {
+            get {
+                return defaultInstance;
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace sync
+{
+    public class ErrorHandler
+    {
+    }
+}

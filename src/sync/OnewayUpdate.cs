@@ -1,0 +1,359 @@
+namespace sync
+{
+    using Microsoft.VisualBasic;
+    using Microsoft.VisualBasic.CompilerServices;
+    using System;
+    using System.Collections.Generic;
+    using System.Windows.Forms;
+
+    [Serializable()]
+    public class OnewayUpdate : IComparer
+    {
+        private ExcludeFilter _filter;
+
+        public void SetDefault(ref SyncNode node)
+        {
+            this._filter = new ExcludeFilter();
+            this._filter.LoadRegex();
+            this.Compare(ref node, false, false);
+        }
+
+        public void SetDefault(ref SyncNode node, ExcludeFilter filter)
+        {
+            this._filter = filter;
+            this._filter.LoadRegex();
+            this.Compare(ref node, false, false);
+        }
+
+        public void SetRootDefault(ref SyncNode node)
+        {
+            SyncNode curnode;
+            curnode = node;
+            int num = 0;
+            int num2 = 0;
+            int num3 = 0;
+            int num4;
+            num4 = checked(curnode.childfiles.Count + curnode.childfolders.Count);
+            foreach (SyncNode node2 in curnode.childfiles)
+            {
+                if (node2.DefaultState == ISyncNode.SyncState.Conflict)
+                {
+                    num3 = checked(num3 + 1);
+                }
+                else if (node2.DefaultState == ISyncNode.SyncState.Equal)
+                {
+                    num = checked(num + 1);
+                }
+                else if (node2.DefaultState == ISyncNode.SyncState.Skip)
+                {
+                    num2 = checked(num2 + 1);
+                }
+            }
+            foreach (SyncNode node3 in curnode.childfolders)
+            {
+                if (node3.DefaultState == ISyncNode.SyncState.Conflict)
+                {
+                    num3 = checked(num3 + 1);
+                }
+                else if (node3.DefaultState == ISyncNode.SyncState.Equal)
+                {
+                    num = checked(num + 1);
+                }
+                else if (node3.DefaultState == ISyncNode.SyncState.Skip)
+                {
+                    num2 = checked(num2 + 1);
+                }
+            }
+            if (num == num4)
+            {
+                curnode.DefaultState = ISyncNode.SyncState.Equal;
+            }
+            else if (checked(num2 + num) == num4)
+            {
+                curnode.DefaultState = ISyncNode.SyncState.Skip;
+            }
+            else if (num3 > 0)
+            {
+                curnode.DefaultState = ISyncNode.SyncState.Conflict;
+            }
+            else
+            {
+                curnode.DefaultState = ISyncNode.SyncState.MoveRight;
+            }
+            curnode = null;
+        }
+
+        private void Compare(ref SyncNode node, bool leftskip = false, bool rightskip = false)
+        {
+            SyncNode curnode;
+            curnode = node;
+            if (curnode.IsFolder)
+            {
+                this._filter.SetSkip(ref node, leftskip, rightskip);
+                foreach (SyncNode node2 in curnode.childfiles)
+                {
+                    SyncNode child = node2;
+                    this.Compare(ref child, curnode.leftskip, curnode.rightskip);
+                }
+                foreach (SyncNode node3 in curnode.childfolders)
+                {
+                    SyncNode child = node3;
+                    this.Compare(ref child, curnode.leftskip, curnode.rightskip);
+                }
+                if (curnode.leftskip && curnode.rightskip)
+                {
+                    curnode.DefaultState = ISyncNode.SyncState.Skip;
+                }
+                else if (curnode.leftexists && !curnode.rightexists)
+                {
+                    curnode.DefaultState = ISyncNode.SyncState.MoveRight;
+                }
+                else if (!curnode.leftexists && !curnode.rightexists)
+                {
+                    curnode.DefaultState = ISyncNode.SyncState.Equal;
+                }
+                else if (!curnode.leftexists)
+                {
+                    curnode.DefaultState = ISyncNode.SyncState.Skip;
+                }
+                else
+                {
+                    int num = 0;
+                    int num2 = 0;
+                    int num3 = 0;
+                    int num4 = checked(curnode.childfiles.Count + curnode.childfolders.Count);
+                    foreach (SyncNode node2 in curnode.childfiles)
+                    {
+                        if (node2.DefaultState == ISyncNode.SyncState.Conflict)
+                        {
+                            num3 = checked(num3 + 1);
+                        }
+                        else if (node2.DefaultState == ISyncNode.SyncState.Equal)
+                        {
+                            num = checked(num + 1);
+                        }
+                        else if (node2.DefaultState == ISyncNode.SyncState.Skip)
+                        {
+                            num2 = checked(num2 + 1);
+                        }
+                    }
+                    foreach (SyncNode node3 in curnode.childfolders)
+                    {
+                        if (node3.DefaultState == ISyncNode.SyncState.Conflict)
+                        {
+                            num3 = checked(num3 + 1);
+                        }
+                        else if (node3.DefaultState == ISyncNode.SyncState.Equal)
+                        {
+                            num = checked(num + 1);
+                        }
+                        else if (node3.DefaultState == ISyncNode.SyncState.Skip)
+                        {
+                            num2 = checked(num2 + 1);
+                        }
+                    }
+                    if (num == num4)
+                    {
+                        curnode.DefaultState = ISyncNode.SyncState.Equal;
+                    }
+                    else if (checked(num2 + num) == num4)
+                    {
+                        curnode.DefaultState = ISyncNode.SyncState.Skip;
+                    }
+                    else if (num3 > 0)
+                    {
+                        curnode.DefaultState = ISyncNode.SyncState.Conflict;
+                    }
+                    else if (curnode.rightskip)
+                    {
+                        curnode.DefaultState = ISyncNode.SyncState.Skip;
+                    }
+                    else
+                    {
+                        curnode.DefaultState = ISyncNode.SyncState.MoveRight;
+                    }
+                }
+            }
+            else
+            {
+                this._filter.SetSkip(ref node, leftskip, rightskip);
+                if (curnode.leftskip && curnode.rightskip)
+                {
+                    curnode.DefaultState = ISyncNode.SyncState.Skip;
+                }
+                else if (curnode.leftexists && !curnode.rightexists)
+                {
+                    curnode.DefaultState = ISyncNode.SyncState.MoveRight;
+                }
+                else if (!curnode.leftexists && !curnode.rightexists)
+                {
+                    curnode.DefaultState = ISyncNode.SyncState.Equal;
+                }
+                else if (!curnode.leftexists)
+                {
+                    curnode.DefaultState = ISyncNode.SyncState.Skip;
+                }
+                else if (curnode.hasprevious)
+                {
+                    if (curnode.prevleftexists && curnode.prevrightexists)
+                    {
+                        if ((this.DateCompare(curnode.leftdate, curnode.prevleftfiledate) == 0) && (curnode[false] == curnode.prevleftfilesize))
+                        {
+                            if ((this.DateCompare(curnode.rightdate, curnode.prevrightfiledate) == 0) && (curnode.get_rightfilesize(false) == curnode.prevrightfilesize))
+                            {
+                                if (curnode.prevsynced)
+                                {
+                                    curnode.DefaultState = ISyncNode.SyncState.Equal;
+                                }
+                                else if (this.DateCompare(curnode.leftdate, curnode.rightdate) == 1)
+                                {
+                                    if (curnode.rightskip)
+                                    {
+                                        curnode.DefaultState = ISyncNode.SyncState.Skip;
+                                    }
+                                    else
+                                    {
+                                        curnode.DefaultState = ISyncNode.SyncState.MoveRight;
+                                    }
+                                }
+                                else if (this.DateCompare(curnode.leftdate, curnode.rightdate) == -1)
+                                {
+                                    curnode.DefaultState = ISyncNode.SyncState.Skip;
+                                }
+                                else if (curnode[false] == curnode.get_rightfilesize(false))
+                                {
+                                    curnode.DefaultState = ISyncNode.SyncState.Equal;
+                                }
+                                else
+                                {
+                                    curnode.DefaultState = ISyncNode.SyncState.Conflict;
+                                }
+                            }
+                            else
+                            {
+                                curnode.DefaultState = ISyncNode.SyncState.Skip;
+                            }
+                        }
+                        else if ((this.DateCompare(curnode.rightdate, curnode.prevrightfiledate) == 0) && (curnode.get_rightfilesize(false) == curnode.prevrightfilesize))
+                        {
+                            if (curnode.rightskip)
+                            {
+                                curnode.DefaultState = ISyncNode.SyncState.Skip;
+                            }
+                            else
+                            {
+                                curnode.DefaultState = ISyncNode.SyncState.MoveRight;
+                            }
+                        }
+                        else if ((curnode[false] == curnode.get_rightfilesize(false)) && (this.DateCompare(curnode.leftdate, curnode.rightdate) == 0))
+                        {
+                            curnode.DefaultState = ISyncNode.SyncState.Equal;
+                        }
+                        else
+                        {
+                            curnode.DefaultState = ISyncNode.SyncState.Conflict;
+                        }
+                    }
+                    else if (curnode.prevleftexists && !curnode.prevrightexists)
+                    {
+                        if ((this.DateCompare(curnode.prevleftfiledate, curnode.leftdate) == 0) && (curnode.prevleftfilesize == curnode[false]))
+                        {
+                            curnode.DefaultState = ISyncNode.SyncState.Skip;
+                        }
+                        else if ((curnode[false] == curnode.get_rightfilesize(false)) && (this.DateCompare(curnode.leftdate, curnode.rightdate) == 0))
+                        {
+                            curnode.DefaultState = ISyncNode.SyncState.Equal;
+                        }
+                        else
+                        {
+                            curnode.DefaultState = ISyncNode.SyncState.Conflict;
+                        }
+                    }
+                    else if (!curnode.prevleftexists && curnode.prevrightexists)
+                    {
+                        if ((this.DateCompare(curnode.prevrightfiledate, curnode.rightdate) == 0) && (curnode.prevrightfilesize == curnode.get_rightfilesize(false)))
+                        {
+                            if (curnode.rightskip)
+                            {
+                                curnode.DefaultState = ISyncNode.SyncState.Skip;
+                            }
+                            else
+                            {
+                                curnode.DefaultState = ISyncNode.SyncState.MoveRight;
+                            }
+                        }
+                        else if ((curnode[false] == curnode.get_rightfilesize(false)) && (this.DateCompare(curnode.leftdate, curnode.rightdate) == 0))
+                        {
+                            curnode.DefaultState = ISyncNode.SyncState.Equal;
+                        }
+                        else
+                        {
+                            curnode.DefaultState = ISyncNode.SyncState.Conflict;
+                        }
+                    }
+                    else if (this.DateCompare(curnode.leftdate, curnode.rightdate) == 1)
+                    {
+                        if (curnode.rightskip)
+                        {
+                            curnode.DefaultState = ISyncNode.SyncState.Skip;
+                        }
+                        else
+                        {
+                            curnode.DefaultState = ISyncNode.SyncState.MoveRight;
+                        }
+                    }
+                    else if (this.DateCompare(curnode.leftdate, curnode.rightdate) == -1)
+                    {
+                        curnode.DefaultState = ISyncNode.SyncState.Skip;
+                    }
+                    else if (curnode[false] == curnode.get_rightfilesize(false))
+                    {
+                        curnode.DefaultState = ISyncNode.SyncState.Equal;
+                    }
+                    else
+                    {
+                        curnode.DefaultState = ISyncNode.SyncState.Conflict;
+                    }
+                }
+                else if (this.DateCompare(curnode.leftdate, curnode.rightdate) == 1)
+                {
+                    if (curnode.rightskip)
+                    {
+                        curnode.DefaultState = ISyncNode.SyncState.Skip;
+                    }
+                    else
+                    {
+                        curnode.DefaultState = ISyncNode.SyncState.MoveRight;
+                    }
+                }
+                else if (this.DateCompare(curnode.leftdate, curnode.rightdate) == -1)
+                {
+                    curnode.DefaultState = ISyncNode.SyncState.Skip;
+                }
+                else if (curnode[false] == curnode.get_rightfilesize(false))
+                {
+                    curnode.DefaultState = ISyncNode.SyncState.Equal;
+                }
+                else
+                {
+                    curnode.DefaultState = ISyncNode.SyncState.Conflict;
+                }
+            }
+            curnode = null;
+        }
+
+        private int DateCompare(DateTime left, DateTime right)
+        {
+            TimeSpan span = left.Subtract(right);
+            if (span.TotalMinutes > 1.0)
+            {
+                return 1;
+            }
+            if (span.TotalMinutes < -1.0)
+            {
+                return -1;
+            }
+            return 0;
+        }
+    }
+}
