@@ -6,8 +6,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Microsoft.VisualBasic;
 using SynapticEffect.Forms;
-using SyncBack4all;
-using sync.Theme;
+using static sync.Theme;
 
 namespace sync
 {

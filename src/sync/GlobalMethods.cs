@@ -10,7 +10,8 @@ namespace sync
 {
     /// <summary>
     /// Job and log files are stored in short form: ":\x" means on the program's drive, a name
-    /// without a colon is relative to the Tasks folder or local data folder.
+    /// without a colon (or leading slash, on Unix) is relative to the Tasks folder or local data
+    /// folder.
     /// </summary>
     public class GlobalMethods
     {
@@ -27,7 +28,7 @@ namespace sync
                 _apppath = AppDomain.CurrentDomain.BaseDirectory[0].ToString();
                 return new System.IO.FileInfo(_apppath + filename);
             }
-            else if (filename.Contains(":"))
+            else if (filename.Contains(":") || filename.StartsWith("/"))
                 return new System.IO.FileInfo(filename);
             else if (MySettingsProperty.Settings.useappdata == true)
             {
@@ -59,7 +60,7 @@ namespace sync
                 _apppath = AppDomain.CurrentDomain.BaseDirectory[0].ToString();
                 return _apppath + filename;
             }
-            else if (filename.Contains(":"))
+            else if (filename.Contains(":") || filename.StartsWith("/"))
                 return filename;
             else if (MySettingsProperty.Settings.useappdata == true)
             {
@@ -94,7 +95,7 @@ namespace sync
                     _apppath = AppDomain.CurrentDomain.BaseDirectory[0].ToString();
                     return _apppath + filepath;
                 }
-                else if (filepath.Contains(":"))
+                else if (filepath.Contains(":") || filepath.StartsWith("/"))
                     return filepath;
                 _appdata = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
                 if (_appdata.EndsWith(@"\") == false)

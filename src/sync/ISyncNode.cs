@@ -22,7 +22,10 @@ namespace sync
             MovingLeft,
             MovingRight,
             Unknown,
-            Recommended
+            Recommended,
+            MarkDone,
+            Working,
+            Deleting
         }
         enum SyncAction
         {
@@ -63,6 +66,13 @@ namespace sync
         /// </summary>
         [System.Runtime.CompilerServices.IndexerName("leftsize")]
         long this[bool updateparent = false] { get; set; }
+
+        /// <summary>
+        /// The right side's size, read and written like the leftsize indexer.
+        /// </summary>
+        long get_rightsize(bool updateparent);
+
+        void set_rightsize(bool updateparent, long value);
 
         DateTime leftdate { get; set; }
 

@@ -38,7 +38,7 @@ namespace sync {
             this.Timer1 = new System.Windows.Forms.Timer(this.components);
             this.TabControl1 = new sync.MyTabControl();
             this.TabPageTarget = new sync.MyTabPage();
-            this.TargetGroupBox = new sync.GroupBox();
+            this.TargetGroupBox = new System.Windows.Forms.GroupBox();
             this.SourceListView = new System.Windows.Forms.ListView();
             this.ItemColumnHeader = new System.Windows.Forms.ColumnHeader();
             this.TypeColumnHeader = new System.Windows.Forms.ColumnHeader();
@@ -402,7 +402,7 @@ namespace sync {
         internal System.Windows.Forms.Label TimeLabel;
         internal System.Windows.Forms.Timer Timer1;
         internal System.Windows.Forms.Label Label3;
-        internal GroupBox TargetGroupBox;
+        internal System.Windows.Forms.GroupBox TargetGroupBox;
         internal System.Windows.Forms.ListView SourceListView;
         internal System.Windows.Forms.ColumnHeader TypeColumnHeader;
         internal System.Windows.Forms.ColumnHeader HostColumnHeader;
