@@ -9,6 +9,7 @@ using System.Net;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows.Forms;
+using sync;
 namespace Register
 {
     [DesignerGenerated()]
