@@ -122,7 +122,10 @@ public class ControlChannel
 		// sent as given, with no conversion to UTC.
 		string strTime = time.ToString("yyyyMMddHHmmss");
 		FtpCommand("MDTM " + strTime + " " + name);
-		if (_lastResponse.Code != 350)
+		// Servers that set a time with MDTM answer 350 or 213; the others take MFMT.
+		if (_lastResponse.Code != 350 && _lastResponse.Code != 213)
+			FtpCommand("MFMT " + strTime + " " + name);
+		if (_lastResponse.Code != 350 && _lastResponse.Code != 213)
 			throw new FTPException("Change time failed", _lastResponse);
 	}
 

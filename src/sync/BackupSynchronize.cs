@@ -119,12 +119,12 @@ namespace sync
                 _leftcon = _task[i].GetConnection();
 
                 // Shadow copies are set up only for local sources, since only a LocalConnection
-                // offers SetVSS.
+                // offers the shadow-copy switch.
                 if (_config.CopyLockedFiles & _leftcon.Type == IConnection.ConnectionType.Local)
                 {
                     lcon = (LocalConnection)_leftcon;
                     _vsscallback = new LocalConnection.VSSCallback(VSSCallback);
-                    lcon.SetVSS(ref _vsscallback, true);
+                    lcon[_vsscallback] = true;
                 }
 
                 var source = _task[i];
@@ -283,7 +283,7 @@ namespace sync
             {
                 lcon = (LocalConnection)_leftcon ;
                 _vsscallback = new LocalConnection.VSSCallback(VSSCallback);
-                lcon.SetVSS(ref _vsscallback, true);
+                lcon[_vsscallback] = true;
             }
 
             _starttime = DateTime.Now;
@@ -615,7 +615,7 @@ namespace sync
                 if (x.leftexists)
                 {
                     _prevleftfiles += 1;
-                    _prevleftsize += x.get_leftsize(false);
+                    _prevleftsize += x[false];
                 }
 
                 if (x.rightexists)
@@ -766,7 +766,7 @@ namespace sync
                 if (x.leftexists)
                 {
                     _leftfiles += 1;
-                    _leftsize += x.get_leftsize(false);
+                    _leftsize += x[false];
                 }
                 if (x.rightexists)
                 {
@@ -859,7 +859,7 @@ namespace sync
                     }
                 }
                 file.leftexists = false;
-                file.set_leftsize(false, 0);
+                file[false] = 0;
             }
             else
             {
@@ -1476,7 +1476,7 @@ namespace sync
                 // The node is marked as existing, with the size taken from the source details, so
                 // the statistics added after the action use the new size.
                 file.leftexists = true;
-                file.set_leftsize(false, finfo.Size);
+                file[false] = finfo.Size;
             }
             else
             {

@@ -147,9 +147,9 @@ namespace sync
             }
 			//Top Level
 			DirectoryInformation dir = _connection.DirectoryDetail(_connection.DirectorySeperator);
-			// An empty listing may mean a dropped connection, so it is fetched once more after
-			// reconnecting.
-			if (dir.Count == 0) {
+			// An empty listing from a dropped connection is fetched once more after reconnecting;
+			// an empty folder on a live connection is just empty.
+			if (dir.Count == 0 && !_connection.Connected) {
 				if (Reconnect()) {
 					dir = _connection.DirectoryDetail( _connection.DirectorySeperator);
 				} else {
@@ -171,7 +171,7 @@ namespace sync
 					// Folders named as the backupdir setting are never walked.
 					if (info.Exists & !_cancel & !(info.NameOnly.Equals(My.MySettingsProperty.Settings.backupdir)) & !(skipItem(info.FullName, true))) {
 						DirectoryList subdir = _connection.ListDirectoryDetail(info.FullName);
-						if (subdir.Count == 0) {
+						if (subdir.Count == 0 && !_connection.Connected) {
 							if (Reconnect()) {
 								subdir = _connection.ListDirectoryDetail(info.FullName);
 							} else {
@@ -233,7 +233,7 @@ namespace sync
 				FileInformation info = entry;
 				if (info.Exists & !_cancel & !(info.NameOnly.Equals(My.MySettingsProperty.Settings.backupdir)) & !(skipItem(info.FullName, true))) {
 					DirectoryList subdir = _connection.ListDirectoryDetail(info.FullName);
-					if (subdir.Count == 0) {
+					if (subdir.Count == 0 && !_connection.Connected) {
 						if (Reconnect()) {
 							subdir = _connection.ListDirectoryDetail(info.FullName);
 						} else {

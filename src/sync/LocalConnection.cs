@@ -1151,7 +1151,7 @@ namespace sync
         {
             get
             {
-                return new ConnectionInfo(Hostname, DirectorySeperator, Username, Password, Root, Type, Displayname);
+                return new ConnectionInfo(Hostname, DirectorySeperator, Username, Password, Root, Type, Displayname, 0, null, null, null);
             }
         }
 

@@ -20,6 +20,17 @@ public class MobileConnection : IConnection
 	private string _directorySeperator;
 	private string _lastDirectory;
 	
+	public MobileConnection(ConnectionInfo info)
+	{
+		_hostname = info.Hostname;
+		_root = info.Root;
+		_username = info.Username;
+		_password = info.Password;
+		_directorySeperator = info.DirectorySeperator;
+		_currentDirectory = info.DirectorySeperator;
+		_lastDirectory = "";
+	}
+
 	private void Initialise()
 	{
 		try

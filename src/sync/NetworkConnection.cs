@@ -25,6 +25,16 @@ namespace sync
     dwLogonProvider, ref IntPtr phToken);
 
         /// <summary>
+        /// The share is reached as a folder through a LocalConnection; the domain for the logon
+        /// is the information's Extra.
+        /// </summary>
+        public NetworkConnection(ConnectionInfo info)
+        {
+            con = new LocalConnection(info);
+            _domain = info.Extra as string;
+        }
+
+        /// <summary>
         /// Opens this instance.
         /// </summary>
         /// <returns>bool.</returns>
@@ -353,8 +363,7 @@ namespace sync
         /// <value>The domain.</value>
         public String Domain
         {
-            // Nothing in this class assigns _domain, so it holds its default unless set elsewhere
-            // in the class.
+            // Set from the connection information's Extra.
             get { return _domain; }
         }
         /// <summary>

@@ -28,6 +28,22 @@ namespace sync
         private string _directorySeperator;
         private string _lastDirectory;
 
+        /// <summary>
+        /// Port 0 means the SSH port, 22; Extra, when set, is the private key file to log in with.
+        /// </summary>
+        public SFTPConnection(ConnectionInfo info)
+        {
+            _hostname = info.Hostname;
+            _port = info.Port == 0 ? 22 : info.Port;
+            _username = info.Username;
+            _password = info.Password;
+            _identityFile = info.Extra as string;
+            _root = info.Root;
+            _directorySeperator = info.DirectorySeperator;
+            _currentDirectory = info.DirectorySeperator;
+            _lastDirectory = "";
+        }
+
         public bool Open()
         {
             sshCp = new SharpSsh.Sftp(Hostname, Username);
@@ -117,15 +133,15 @@ namespace sync
 
                 try
                 {
-                    ret = sshCp.GetFileList("." + partialpath);
-                    path_exists = ret.Count == 0;
+                    ret = sshCp.GetFileList(dir);
+                    path_exists = ret.Count != 0;
                 }
                 catch (Exception ex)
                 {
-                    path_exists = true;
+                    path_exists = false;
                 }
 
-                if (path_exists)
+                if (!path_exists)
                 {
                     try
                     {

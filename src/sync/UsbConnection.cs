@@ -407,7 +407,7 @@ namespace sync
 		public ConnectionInfo Info {
 			// Hostname here is the serial, so a connection rebuilt from this info finds the drive
 			// again on Open.
-			get { return new ConnectionInfo(this.Hostname, this.DirectorySeperator, this.Username, this.Password, this.Root, this.Type, this.Displayname); }
+			get { return new ConnectionInfo(this.Hostname, this.DirectorySeperator, this.Username, this.Password, this.Root, this.Type, this.Displayname, 0, null, null, null); }
 		}
 		#endregion
 

@@ -17,15 +17,7 @@ namespace sync {
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             set {
-                if (_archive != null) {
-                    _archive.UpdateFinished -= UpdateFinished;
-                    _archive.UpdateStarted -= UpdateStarted;
-                }
                 _archive = value;
-                if (_archive != null) {
-                    _archive.UpdateFinished += UpdateFinished;
-                    _archive.UpdateStarted += UpdateStarted;
-                }
             }
         }
         public event UpdateStartEventHandler UpdateStart;
@@ -133,12 +125,12 @@ namespace sync {
                 if (fi.Exists) {
                     if (fi.Length == 0) {
                         //create an empty archive already
-                        archive = ZipFile.Create(Hostname,isSFX);
+                        archive = ZipFile.Create(Hostname);
                     } else {
-                        archive = new ZipFile(Hostname,isSFX);
+                        archive = new ZipFile(Hostname);
                     }
                 } else {
-                    archive = ZipFile.Create(Hostname,isSFX);
+                    archive = ZipFile.Create(Hostname);
                 }
             } catch (Exception ex) {
                 throw new ConnectionException("Host error", ConnectionException.errortype.Host);
@@ -202,7 +194,10 @@ namespace sync {
                     targetFile = CurrentDirectory + targetFilename;
 
             try {
-                archive.Add(sourceStream, (Root + targetFile).TrimStart(Conversions.ToChar(DirectorySeperator)));
+                string entry = (Root + targetFile).TrimStart(Conversions.ToChar(DirectorySeperator));
+                // The archive reads the source when it is written out (Close); the update events
+                // are raised around that read.
+                archive.Add(new EntrySource(sourceStream, entry, this), entry);
             } catch (Exception ex) {
                 return false;
             }
@@ -361,12 +356,13 @@ namespace sync {
             if (FileExists(targetFilename))
                 throw new ArgumentException("Target file " + targetFilename + " already exists");
 
-            // Get current ZipEntry and set the target to the new value
+            // Get current ZipEntry and write its data again under the target name
             ZipEntry source = archive.GetEntry((Root + sourcefilename).TrimStart(Conversions.ToChar(DirectorySeperator)));
-            source.Name = (Root + targetFilename).TrimStart(Conversions.ToChar(DirectorySeperator));
+            ZipEntry target = new ZipEntry((Root + targetFilename).TrimStart(Conversions.ToChar(DirectorySeperator))) { DateTime = source.DateTime };
 
             try {
-                archive.Rename((Root + sourcefilename).TrimStart(Conversions.ToChar(DirectorySeperator)), (Root + targetFilename).TrimStart(Conversions.ToChar(DirectorySeperator)));
+                archive.Add(new EntrySource(source, archive), target);
+                archive.Delete(source);
             } catch (Exception ex) {
                 return false;
             }
@@ -393,10 +389,12 @@ namespace sync {
         public bool DeleteDirectory(string dirpath) {
             string targetDir = (Root + AdjustDir(dirpath)).TrimStart(Conversions.ToChar(DirectorySeperator));
             targetDir = targetDir + Conversions.ToString(Interaction.IIf(targetDir.EndsWith(DirectorySeperator), "", DirectorySeperator)); //Must end with / 
-            if (!FileExists(targetDir))
+            if (!FileExists(AdjustDir(dirpath).TrimEnd(Conversions.ToChar(DirectorySeperator)) + DirectorySeperator))
                 return true;
             try {
-                archive.DeleteDir(targetDir);
+                foreach (ZipEntry entry in archive)
+                    if (entry.Name.StartsWith(targetDir))
+                        archive.Delete(entry);
             } catch (Exception ex) {
                 return false;
             }
@@ -498,6 +496,37 @@ namespace sync {
 
         public void SetIndex(int index) {
             archive.SetComment(index.ToString());
+        }
+
+        /// <summary>
+        /// The data of an entry as the archive writes it out: a file being uploaded, with the
+        /// update events raised around its read, or an entry already in the archive.
+        /// </summary>
+        private class EntrySource : IStaticDataSource {
+            private IStaticDataSource _upload;
+            private string _name;
+            private ZipConnection _connection;
+            private ZipEntry _entry;
+            private ZipFile _archive;
+
+            public EntrySource(IStaticDataSource upload, string name, ZipConnection connection) {
+                _upload = upload;
+                _name = name;
+                _connection = connection;
+            }
+
+            public EntrySource(ZipEntry entry, ZipFile archive) {
+                _entry = entry;
+                _archive = archive;
+            }
+
+            public Stream GetSource() {
+                if (_entry != null)
+                    return _archive.GetInputStream(_entry);
+                _connection.UpdateStarted(_name);
+                Stream stream = _upload.GetSource();
+                return new ProgressStream(stream, stream.Length, null, () => _connection.UpdateFinished(_name));
+            }
         }
 
         public BackupState GetBackupState() {

@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+
+namespace sync
+{
+    /// <summary>
+    /// What an incremental backup holds: for each file and folder of the source, by its name,
+    /// the index of the backup archive that has its latest copy. Kept in each archive under the
+    /// statefilename setting.
+    /// </summary>
+    [Serializable]
+    public class BackupState
+    {
+        private string _name;
+        private int _index;
+        private Dictionary<string, BackupState> _folders = new Dictionary<string, BackupState>();
+        private Dictionary<string, BackupState> _files = new Dictionary<string, BackupState>();
+
+        public BackupState(ref ISyncNode node, int index)
+        {
+            _name = node.leftfilename;
+            _index = index;
+        }
+
+        public int Index
+        {
+            get { return _index; }
+        }
+
+        /// <summary>
+        /// Null when there is no folder of that name.
+        /// </summary>
+        public BackupState GetFolder(string name)
+        {
+            BackupState state;
+            return _folders.TryGetValue(name, out state) ? state : null;
+        }
+
+        public BackupState GetFile(string name)
+        {
+            BackupState state;
+            return _files.TryGetValue(name, out state) ? state : null;
+        }
+
+        public void AddFolder(BackupState folder)
+        {
+            _folders[folder._name] = folder;
+        }
+
+        public void AddFile(BackupState file)
+        {
+            _files[file._name] = file;
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using sync;
+
+namespace sync.Tests
+{
+    /// <summary>
+    /// A temporary folder for one test, removed at the end, with helpers to lay out files.
+    /// </summary>
+    public sealed class Folders : IDisposable
+    {
+        public readonly string Root = Path.Combine(Path.GetTempPath(), "synctest-" + Guid.NewGuid().ToString("N"));
+
+        public Folders()
+        {
+            Directory.CreateDirectory(Root);
+        }
+
+        public string Dir(string name)
+        {
+            string path = Path.Combine(Root, name);
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        /// <summary>
+        /// Writes a file under the test folder; the path uses "/" and its folders are created.
+        /// </summary>
+        public string Write(string relative, string content, DateTime? time = null)
+        {
+            string path = Path.Combine(Root, relative);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, content);
+            if (time.HasValue)
+                File.SetLastWriteTime(path, time.Value);
+            return path;
+        }
+
+        public static ConnectionInfo Local(string folder)
+        {
+            return new ConnectionInfo(folder, "\\", "", "", "", IConnection.ConnectionType.Local, folder, 0, null, null, null);
+        }
+
+        /// <summary>
+        /// A task of the given method from a local folder to another.
+        /// </summary>
+        public Task NewTask(TaskInfo.TaskMethod method, string left, string right, AdvancedOptions options = null)
+        {
+            TaskInfo info = new TaskInfo();
+            info.Name = "test";
+            info.TaskID = Guid.NewGuid().ToString("N");
+            info.MethodType = method;
+            info.SourceList = new List<ConnectionInfo> { Local(left) };
+            info.Target = Local(right);
+            info.AdvancedOptions = options ?? new AdvancedOptions(false, false, false, false, false);
+            info.TaskFile = Path.Combine(Root, info.TaskID + ".task");
+            return new Task(ref info);
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Directory.Delete(Root, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
