@@ -8,8 +8,8 @@ namespace sync
     /// <summary>
     /// What a task leaves out: file types (patterns such as "*.tmp"), folder names (a folder of
     /// that name anywhere in the task, with all that is in it) and read-only, hidden or system
-    /// files. SetSkip marks each side of a node that is left out; what is beneath a skipped folder
-    /// is skipped too.
+    /// files. SetSkip marks a node that is left out as skipped on both sides; what is beneath a
+    /// skipped folder is skipped too.
     /// </summary>
     [Serializable]
     public class ExcludeFilter : ICloneable
@@ -81,8 +81,11 @@ namespace sync
         {
             if (_fileregex == null)
                 LoadRegex();
-            node.leftskip = parentLeftSkip || (node.leftexists && Excluded(node.IsFolder, node.leftfilename, node.leftattribute));
-            node.rightskip = parentRightSkip || (node.rightexists && Excluded(node.IsFolder, node.rightfilename, node.rightattribute));
+            // What is left out is left out on both sides, also where only one side has it.
+            bool excluded = (node.leftexists && Excluded(node.IsFolder, node.leftfilename, node.leftattribute))
+                || (node.rightexists && Excluded(node.IsFolder, node.rightfilename, node.rightattribute));
+            node.leftskip = parentLeftSkip || excluded;
+            node.rightskip = parentRightSkip || excluded;
         }
 
         private bool Excluded(bool folder, string name, FileAttributes attributes)

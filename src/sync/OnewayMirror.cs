@@ -59,7 +59,7 @@ namespace sync
             {
                 curnode.DefaultState = ISyncNode.SyncState.Equal;
             }
-            else if (num2 == num3)
+            else if (checked(num + num2) == num3)
             {
                 curnode.DefaultState = ISyncNode.SyncState.Skip;
             }
@@ -114,11 +114,16 @@ namespace sync
                 {
                     int num = 0;
                     int num2 = checked(curnode.childfiles.Count + curnode.childfolders.Count);
+                    int num3 = 0;
                     foreach (SyncNode node2 in curnode.childfiles)
                     {
                         if (node2.DefaultState == ISyncNode.SyncState.Equal)
                         {
                             num = checked(num + 1);
+                        }
+                        else if (node2.DefaultState == ISyncNode.SyncState.Skip)
+                        {
+                            num3 = checked(num3 + 1);
                         }
                     }
                     foreach (SyncNode node3 in curnode.childfolders)
@@ -127,12 +132,16 @@ namespace sync
                         {
                             num = checked(num + 1);
                         }
+                        else if (node3.DefaultState == ISyncNode.SyncState.Skip)
+                        {
+                            num3 = checked(num3 + 1);
+                        }
                     }
                     if (num == num2)
                     {
                         curnode.DefaultState = ISyncNode.SyncState.Equal;
                     }
-                    else if (curnode.rightskip)
+                    else if (checked(num + num3) == num2 || curnode.rightskip)
                     {
                         curnode.DefaultState = ISyncNode.SyncState.Skip;
                     }
