@@ -1138,7 +1138,7 @@ namespace sync
 					{ }
 					try
 					{
-						destination.endDownload();
+						destination.endUpload();
 					}
 					catch (Exception ex)
 					{ }
@@ -1582,6 +1582,7 @@ namespace sync
 				// The temporary file replaces the old log by delete then move. A failure in
 				// between leaves only the temporary file.
 				logfile.Delete();
+				tfile.Refresh();
 				tfile.MoveTo(logfile.FullName);
 				logfile = tfile;
 			}

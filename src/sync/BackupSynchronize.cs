@@ -1219,9 +1219,7 @@ namespace sync
                     }
                     try
                     {
-                        // Although this sits on the destination, it calls endDownload, not
-                        // endUpload.
-                        destination.endDownload();
+                        destination.endUpload();
                     }
                     catch
                     {
@@ -1753,6 +1751,7 @@ namespace sync
                 templogfileinfo.Close();
 
                 logfileinfo.Delete();
+                tempfileinfo.Refresh();
                 tempfileinfo.MoveTo(logfileinfo.FullName);
                 // FileInfo.MoveTo updates the object to the new path, so its FullName is the log
                 // file's path.

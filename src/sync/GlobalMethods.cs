@@ -35,14 +35,14 @@ namespace sync
                 _appdata = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
                 if (_appdata.EndsWith(@"\") == false)
                     _appdata += "\\";
-                return new System.IO.FileInfo(_appdata + @"Talvolix\SyncBack4all\" + filename);
+                return new System.IO.FileInfo((_appdata + @"Talvolix\SyncBack4all\" + filename).Replace('\\', System.IO.Path.DirectorySeparatorChar));
             }
             else
             {
                 _apppath = AppDomain.CurrentDomain.BaseDirectory;
                 if (_apppath.EndsWith(@"\") == false)
                     _apppath += "\\";
-                return new System.IO.FileInfo(_apppath + "Tasks\\" + filename);
+                return new System.IO.FileInfo((_apppath + "Tasks\\" + filename).Replace('\\', System.IO.Path.DirectorySeparatorChar));
             }
         }
 
@@ -67,14 +67,14 @@ namespace sync
                 _appdata = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
                 if (_appdata.EndsWith(@"\") == false)
                     _appdata += "\\";
-                return _appdata + @"Talvolix\SyncBack4all\" + filename;
+                return (_appdata + @"Talvolix\SyncBack4all\" + filename).Replace('\\', System.IO.Path.DirectorySeparatorChar);
             }
             else
             {
                 _apppath = AppDomain.CurrentDomain.BaseDirectory;
                 if (_apppath.EndsWith(@"\") == false)
                     _apppath += "\\";
-                return _apppath + "Tasks\\" + filename;
+                return (_apppath + "Tasks\\" + filename).Replace('\\', System.IO.Path.DirectorySeparatorChar);
             }
         }
 
@@ -100,7 +100,7 @@ namespace sync
                 _appdata = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
                 if (_appdata.EndsWith(@"\") == false)
                     _appdata += "\\";
-                return _appdata + @"Talvolix\SyncBack4all\" + filepath;
+                return (_appdata + @"Talvolix\SyncBack4all\" + filepath).Replace('\\', System.IO.Path.DirectorySeparatorChar);
             }
             else
             {
@@ -127,7 +127,10 @@ namespace sync
             }
         }
 
-        private static int _reconnectwait = 1000;
+        /// <summary>
+        /// Seconds to wait before each reconnect attempt.
+        /// </summary>
+        private static int _reconnectwait = 10;
         public static int ReconnectWait {
             get { return _reconnectwait; }
             set

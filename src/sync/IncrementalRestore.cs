@@ -949,7 +949,7 @@ namespace sync
 					}
 					try
 					{
-						destination.endDownload();
+						destination.endUpload();
 					}
 					catch (Exception e)
 					{
@@ -1264,6 +1264,7 @@ namespace sync
 				orgstream.Close();
 				tmpstream.Close();
 				logfile.Delete();
+				tmplogfile.Refresh();
 				tmplogfile.MoveTo(logfile.FullName);
 				// This points at the moved file, which now has the log file's full name, so the
 				// stored path stays the same.

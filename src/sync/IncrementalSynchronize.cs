@@ -1648,6 +1648,7 @@ namespace sync
                 file.Delete();
                 // The original must be deleted before MoveTo, because MoveTo fails if the target
                 // name already exists.
+                temppath.Refresh();
                 temppath.MoveTo(file.FullName);
                 file = temppath;
             }

@@ -1330,7 +1330,7 @@ namespace sync
 
                     try
                     {
-                        uploadstream = destination.Upload(sourcefile, ConvertPath(file.leftpathname + temppath, destination.DirectorySeperator));
+                        uploadstream = destination.Upload(sourcefile, ConvertPath(file.rightpathname + temppath, destination.DirectorySeperator));
                     }
                     catch (Exception ex2)
                     {
@@ -1374,7 +1374,7 @@ namespace sync
                     }
                     try
                     {
-                        destination.endDownload();
+                        destination.endUpload();
                     }
                     catch (Exception ex)
                     {
@@ -1956,6 +1956,7 @@ namespace sync
 
                 // replace
                 file.Delete();
+                tempfile.Refresh();
                 tempfile.MoveTo(file.FullName);
                 file = tempfile;
             }

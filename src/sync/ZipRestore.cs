@@ -1209,7 +1209,7 @@ namespace sync
 					try
 					{
 						// End the writer or reader
-						destination.endDownload();
+						destination.endUpload();
 					}
 					catch (Exception ex)
 					{
@@ -1575,6 +1575,7 @@ namespace sync
 				}
 
 				logfile.Delete();
+				tempfile.Refresh();
 				tempfile.MoveTo(logfile.FullName);
 				// logfile now points at the moved file, so the path saved below is the original
 				// log path.

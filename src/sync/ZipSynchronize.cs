@@ -1638,6 +1638,7 @@ namespace sync
                 sr.Close();
                 tsw.Close();
                 info.Delete();
+                tinfo.Refresh();
                 tinfo.MoveTo(info.FullName);
                 info = tinfo;
             }
