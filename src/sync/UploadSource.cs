@@ -42,8 +42,8 @@ namespace sync
     }
 
     /// <summary>
-    /// Reads through another stream, reporting each read, and calls done once: when the end is
-    /// read or the stream is closed, whichever comes first.
+    /// Reads through another stream, reporting each read, and calls finished once: when all of
+    /// its length or the end is read, or the stream is closed, whichever comes first.
     /// </summary>
     internal class ProgressStream : Stream
     {
@@ -63,11 +63,13 @@ namespace sync
 
         public override int Read(byte[] buffer, int offset, int count)
         {
+            if (_finished == null)
+                return 0;
             int n = _inner.Read(buffer, offset, count);
             _done += n;
             if (n > 0 && _read != null)
                 _read(_done, _length, n);
-            if (n == 0)
+            if (n == 0 || _done >= _length)
                 Finish();
             return n;
         }

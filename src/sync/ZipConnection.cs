@@ -120,17 +120,19 @@ namespace sync {
         public bool Open() {
 
             try {
-                FileInfo fi = new FileInfo(Hostname);
+                // A local path written with backslashes, as the program makes them
+                string archivefile = Hostname.Replace('\\', Path.DirectorySeparatorChar);
+                FileInfo fi = new FileInfo(archivefile);
                 bool isSFX = (fi.Extension == ".sxp");
                 if (fi.Exists) {
                     if (fi.Length == 0) {
                         //create an empty archive already
-                        archive = ZipFile.Create(Hostname);
+                        archive = ZipFile.Create(archivefile);
                     } else {
-                        archive = new ZipFile(Hostname);
+                        archive = new ZipFile(archivefile);
                     }
                 } else {
-                    archive = ZipFile.Create(Hostname);
+                    archive = ZipFile.Create(archivefile);
                 }
             } catch (Exception ex) {
                 throw new ConnectionException("Host error", ConnectionException.errortype.Host);
@@ -392,9 +394,8 @@ namespace sync {
             if (!FileExists(AdjustDir(dirpath).TrimEnd(Conversions.ToChar(DirectorySeperator)) + DirectorySeperator))
                 return true;
             try {
-                foreach (ZipEntry entry in archive)
-                    if (entry.Name.StartsWith(targetDir))
-                        archive.Delete(entry);
+                // The folder's own entry; what was in it is deleted entry by entry before
+                archive.Delete(archive.GetEntry(targetDir));
             } catch (Exception ex) {
                 return false;
             }
