@@ -176,6 +176,7 @@ namespace sync
 			{
 				string name = _tree.childfolders[i].displayname;
 				_subroot = name;
+				_leftconindex = -1;
 				_rightcon = _task[i].GetConnection();
 				if (!_cancel)
 				{
@@ -690,6 +691,7 @@ namespace sync
 				try
 				{
 					_leftcon.Open();
+					_leftconindex = state.Index;
 				}
 				catch (Exception e)
 				{

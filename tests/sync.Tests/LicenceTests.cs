@@ -8,6 +8,7 @@ using Xunit;
 
 namespace sync.Tests
 {
+    [Collection("Windows Forms")]
     public class LicenceTests
     {
         [Fact]
