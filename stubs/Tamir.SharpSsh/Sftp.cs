@@ -233,7 +233,7 @@ namespace Tamir.SharpSsh.jsch
         /// </summary>
         public int getMTime()
         {
-            return (int)(_file.LastWriteTimeUtc - Util.Epoch).TotalSeconds;
+            return (int)Math.Round((_file.LastWriteTimeUtc - Util.Epoch).TotalSeconds);
         }
 
         /// <summary>
@@ -264,7 +264,7 @@ namespace Tamir.SharpSsh.jsch
 
         public static long DateTime_T2Time(DateTime time)
         {
-            return (long)(time.ToUniversalTime() - Epoch).TotalSeconds;
+            return (long)Math.Round((time.ToUniversalTime() - Epoch).TotalSeconds);
         }
     }
 }
