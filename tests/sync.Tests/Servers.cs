@@ -23,5 +23,17 @@ namespace sync.Tests
                 Assert.True(process.ExitCode == 0, script + " failed: " + errors);
             }
         }
+
+        /// <summary>
+        /// Ends the server whose process id is in the file.
+        /// </summary>
+        public static void Stop(string pidfile)
+        {
+            if (File.Exists(pidfile))
+            {
+                Process.Start("kill", File.ReadAllText(pidfile).Trim()).WaitForExit();
+                File.Delete(pidfile);
+            }
+        }
     }
 }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace sync.Tests
 {
-    public class SshServer
+    public class SshServer : IDisposable
     {
         public const int Port = 2222;
         public const string User = "synctest";
@@ -17,6 +17,11 @@ namespace sync.Tests
         public SshServer()
         {
             Servers.Start("sshd.sh", Port.ToString());
+        }
+
+        public void Dispose()
+        {
+            Servers.Stop("/tmp/sync-sshd/sshd.pid");
         }
     }
 
