@@ -46,8 +46,9 @@ namespace sync
             try
             {
                 // With no username the share is reached under the current Windows account and no
-                // logon or impersonation happens.
-                if (!String.IsNullOrEmpty(Username))
+                // logon or impersonation happens; where Windows doesn't run, a mounted share is
+                // used as it is.
+                if (!String.IsNullOrEmpty(Username) && Environment.OSVersion.Platform == PlatformID.Win32NT)
                 {
                     WindowsIdentity currentIdentity = WindowsIdentity.GetCurrent();
                     WindowsIdentity newId = null;

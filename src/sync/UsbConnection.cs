@@ -271,9 +271,7 @@ namespace sync
 
 		public bool SetTime(string filename, System.DateTime newtime)
 		{
-			// The result is default(bool), whatever the local connection does.
-			con.SetTime(filename, newtime);
-			return default(bool);
+			return con.SetTime(filename, newtime);
 		}
 
 		#region "VolumeSerial"
@@ -289,6 +287,10 @@ namespace sync
 			//Obtains the volume serial number of the host
 
 			//Changed to a string as I deemed it more comparable with the rest of the programm.
+
+			// kernel32 is Windows only; elsewhere the serial is that of the volume mounted there.
+			if (Path.DirectorySeparatorChar == '/')
+				return MountedVolumeSerial(strDriveLetter);
 
 			int MAX_FILENAME = 256;
 			uint VolumeSerialNumber = 0;
@@ -325,6 +327,25 @@ namespace sync
 				}
 			}
 			throw new ArgumentException("Drive serial not found");
+		}
+
+		/// <summary>
+		/// The serial of the volume mounted at the folder, as a decimal string like Windows gives
+		/// it: Linux shows a FAT volume's serial as its UUID, e.g. "ABCD-1234" is 0xABCD1234. "0"
+		/// when nothing with such a UUID is mounted there.
+		/// </summary>
+		private static string MountedVolumeSerial(string mountpoint)
+		{
+			System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("findmnt", "-n -o UUID --mountpoint \"" + mountpoint + "\"");
+			start.UseShellExecute = false;
+			start.RedirectStandardOutput = true;
+			using (System.Diagnostics.Process findmnt = System.Diagnostics.Process.Start(start))
+			{
+				string uuid = findmnt.StandardOutput.ReadToEnd().Trim().Replace("-", "");
+				findmnt.WaitForExit();
+				uint serial;
+				return uint.TryParse(uuid, System.Globalization.NumberStyles.HexNumber, null, out serial) ? serial.ToString() : "0";
+			}
 		}
 
 		private string GetLabel(string strDriveLetter)

@@ -55,7 +55,8 @@ namespace sync.Tests
                     Assert.False(new Synchronize(ref task, false).Sync());
                     Assert.Equal("alpha", File.ReadAllText(server + "/a.txt"));
                     Assert.Equal("bravo", File.ReadAllText(server + "/docs/b.txt"));
-                    Assert.Equal(New, File.GetLastWriteTime(server + "/docs/b.txt"));
+                    // The server's clock is measured against this one with a probe file, to the second.
+                    Assert.InRange(File.GetLastWriteTime(server + "/docs/b.txt"), New.AddSeconds(-2), New.AddSeconds(2));
 
                     f.Write("left/a.txt", "alpha, second version", New);
                     File.Delete(Path.Combine(left, "docs", "gone.txt"));
