@@ -12,18 +12,9 @@ namespace sync.Tests
         private static readonly DateTime Old = new DateTime(2024, 3, 1, 10, 0, 0);
         private static readonly DateTime New = new DateTime(2025, 6, 1, 12, 30, 0);
 
-        // Analyse the sources, then back them up with the engine BackupPanel picks for the method.
         private static bool Run(ref Task task)
         {
-            Assert.True(new BackupAnalyse(ref task).Analyse());
-            ISynchronize engine;
-            if (task.MethodType == TaskInfo.TaskMethod.BackupCopy)
-                engine = new BackupSynchronize(ref task, false);
-            else if (task.MethodType == TaskInfo.TaskMethod.BackupIncremental)
-                engine = new IncrementalSynchronize(ref task, false);
-            else
-                engine = new ZipSynchronize(ref task, false);
-            return engine.Sync(true);
+            return Folders.Backup(ref task);
         }
 
         private static ConnectionInfo Zip(string path, string password = "")

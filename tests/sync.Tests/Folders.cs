@@ -58,6 +58,23 @@ namespace sync.Tests
             return new Task(ref info);
         }
 
+        /// <summary>
+        /// Backs the task up with the engine BackupPanel picks for its method, after analysing
+        /// the sources; true when the run had errors.
+        /// </summary>
+        public static bool Backup(ref Task task)
+        {
+            Xunit.Assert.True(new BackupAnalyse(ref task).Analyse());
+            ISynchronize engine;
+            if (task.MethodType == TaskInfo.TaskMethod.BackupCopy)
+                engine = new BackupSynchronize(ref task, false);
+            else if (task.MethodType == TaskInfo.TaskMethod.BackupIncremental)
+                engine = new IncrementalSynchronize(ref task, false);
+            else
+                engine = new ZipSynchronize(ref task, false);
+            return engine.Sync(true);
+        }
+
         public void Dispose()
         {
             try

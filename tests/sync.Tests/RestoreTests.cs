@@ -17,15 +17,7 @@ namespace sync.Tests
 
         private static void Backup(ref Task task)
         {
-            Assert.True(new BackupAnalyse(ref task).Analyse());
-            ISynchronize engine;
-            if (task.MethodType == TaskInfo.TaskMethod.BackupCopy)
-                engine = new BackupSynchronize(ref task, false);
-            else if (task.MethodType == TaskInfo.TaskMethod.BackupIncremental)
-                engine = new IncrementalSynchronize(ref task, false);
-            else
-                engine = new ZipSynchronize(ref task, false);
-            Assert.False(engine.Sync(true));
+            Assert.False(Folders.Backup(ref task));
         }
 
         private static void Analyse(ref Task task, BackupState state = null)
