@@ -243,7 +243,7 @@ namespace sync
             }
             catch (FTPException)
             {
-                AbandonDataStream(stream);
+                AbandonDataStream();
                 throw new FileNotFoundException("File not found", target);
             }
             fs = stream;
@@ -296,7 +296,7 @@ namespace sync
             }
             catch (FTPException)
             {
-                AbandonDataStream(stream);
+                AbandonDataStream();
                 throw new FileNotFoundException("File not found", source);
             }
             fs = stream;
@@ -313,7 +313,7 @@ namespace sync
         }
 
         // A data connection whose transfer the server refused: no closing reply will come.
-        private void AbandonDataStream(FtpDataStream stream)
+        private void AbandonDataStream()
         {
             try
             {
@@ -363,34 +363,24 @@ namespace sync
 
         public bool Rename(string sourceFilename, string newName)
         {
-            string source = GetFullPath(sourceFilename);
-            if (!FileExists(source))
-                throw new FileNotFoundException("File not found", source);
-            string target = GetFullPath(newName);
-            if (target == source)
-                throw new ArgumentException("Source and target are the same");
-            if (FileExists(target))
-                throw new ArgumentException("Target file " + target + " already exists");
-            try
-            {
-                _channel.Rename(ServerPath(target), ServerPath(source));
-                return true;
-            }
-            catch (FTPException)
-            {
-                return false;
-            }
+            return Move(sourceFilename, newName, FileExists);
         }
 
         public bool RenameDirectory(string sourceFilename, string newName)
         {
+            return Move(sourceFilename, newName, DirectoryExists);
+        }
+
+        // Renames a file or folder; exists tells whether one of that kind is at a path.
+        private bool Move(string sourceFilename, string newName, Func<string, bool> exists)
+        {
             string source = GetFullPath(sourceFilename);
-            if (!DirectoryExists(source))
+            if (!exists(source))
                 throw new FileNotFoundException("File not found", source);
             string target = GetFullPath(newName);
             if (target == source)
                 throw new ArgumentException("Source and target are the same");
-            if (DirectoryExists(target))
+            if (exists(target))
                 throw new ArgumentException("Target file " + target + " already exists");
             try
             {
@@ -540,7 +530,6 @@ namespace sync
         public int Port
         {
             get { return _port; }
-            set { _port = value; }
         }
 
         public string Hostname

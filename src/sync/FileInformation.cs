@@ -69,11 +69,6 @@ namespace sync
             get { return _name; }
         }
 
-        public DirectoryEntryTypes Type
-        {
-            get { return _type; }
-        }
-
         public bool IsDirectory
         {
             get { return _type == DirectoryEntryTypes.Directory; }

@@ -11,7 +11,6 @@ namespace sync
     public class FileNode
     {
         private string _filename;
-        private string _fullname;
         private long _filesize;
         private DateTime _filedate;
         private bool _exists;
@@ -26,7 +25,6 @@ namespace sync
         public FileNode()
         {
             _filename = "";
-            _fullname = "\\";
             _exists = true;
             _isfolder = true;
         }
@@ -34,7 +32,6 @@ namespace sync
         public FileNode(ref FileInformation info)
         {
             _filename = info.Filename;
-            _fullname = info.FullName;
             _filesize = info.Size;
             _filedate = info.FileDateTime;
             _exists = info.Exists;
@@ -48,7 +45,6 @@ namespace sync
         public FileNode(ref SyncNode node)
         {
             _filename = node.rightfilename;
-            _fullname = node.rightfullname;
             _filesize = node.get_rightfilesize(false);
             _filedate = node.rightdate;
             _exists = node.rightexists;
@@ -95,11 +91,6 @@ namespace sync
         public string filename
         {
             get { return _filename; }
-        }
-
-        public string fullname
-        {
-            get { return _fullname; }
         }
 
         public long filesize

@@ -17,11 +17,6 @@ namespace sync
             _nodes.Add(node);
         }
 
-        public void Clear()
-        {
-            _nodes.Clear();
-        }
-
         public int Count
         {
             get { return _nodes.Count; }

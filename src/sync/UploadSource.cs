@@ -26,11 +26,6 @@ namespace sync
             _read = read;
         }
 
-        public long Length
-        {
-            get { return _file.Size; }
-        }
-
         public Stream GetSource()
         {
             if (_open != null)

@@ -15,8 +15,6 @@ namespace OpenNETCF.Desktop.Communication
     {
         public enum RAPIFileTime
         {
-            CreateTime,
-            LastAccessTime,
             LastModifiedTime
         }
 
@@ -121,21 +119,10 @@ namespace OpenNETCF.Desktop.Communication
         public void SetDeviceFileTime(string path, RAPIFileTime whichTime, DateTime time)
         {
             string local = Local(path);
-            switch (whichTime)
-            {
-                case RAPIFileTime.CreateTime:
-                    File.SetCreationTime(local, time);
-                    break;
-                case RAPIFileTime.LastAccessTime:
-                    File.SetLastAccessTime(local, time);
-                    break;
-                default:
-                    if (Directory.Exists(local))
-                        Directory.SetLastWriteTime(local, time);
-                    else
-                        File.SetLastWriteTime(local, time);
-                    break;
-            }
+            if (Directory.Exists(local))
+                Directory.SetLastWriteTime(local, time);
+            else
+                File.SetLastWriteTime(local, time);
         }
 
         public void CopyFileToDevice(Stream source, string remoteFile, bool overwrite)

@@ -27,7 +27,6 @@ namespace SimpleDetector
         private const int DBT_DEVTYP_HANDLE = 6;
         private const int BROADCAST_QUERY_DENY = 0x424D5144;
 
-        private Control _control;
         private string _hooked;
 
         public event DriveDetectorEventHandler DeviceArrived;
@@ -36,7 +35,6 @@ namespace SimpleDetector
 
         public DriveDetector(Control control)
         {
-            _control = control;
         }
 
         public bool IsQueryHooked
