@@ -156,7 +156,8 @@ namespace sync
 			{
 				ListViewItem item = this.TaskList.Items[i];
 				this.RefreshTaskItem(ref item, this._tasks[i]);
-				this.TaskList.Items[i] = item;
+				// The item was changed in place; Mono refuses to set an item that is already listed.
+				if (this.TaskList.Items[i] != item) this.TaskList.Items[i] = item;
 			}
 			this._refreshing = false;
 		}
@@ -297,7 +298,7 @@ namespace sync
 						int index = this.TaskList.SelectedIndices[0];
 						ListViewItem item = this.TaskList.Items[index];
 						this.RefreshTaskItem(ref item, newTask.Info);
-						this.TaskList.Items[index] = item;
+						if (this.TaskList.Items[index] != item) this.TaskList.Items[index] = item;
 						UpdateScheduler();
 					}
 				}

@@ -282,7 +282,7 @@ namespace sync
 		[System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "GetVolumeInformation")]
 		private static extern long GetVolumeInformation(string PathName, System.Text.StringBuilder VolumeNameBuffer, uint VolumeNameSize, ref uint VolumeSerialNumber, ref uint MaximumComponentLength, ref uint FileSystemFlags, System.Text.StringBuilder FileSystemNameBuffer, uint FileSystemNameSize);
 
-		private string GetVolumeSerial(string strDriveLetter)
+		internal string GetVolumeSerial(string strDriveLetter)
 		{
 			//Obtains the volume serial number of the host
 

@@ -415,13 +415,9 @@ namespace sync
         /// </summary>
         private void SourceListView_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // With no source selected, the filter list is emptied. When a source is selected, it
-            // is not cleared before rows are added.
-            if ( SourceListView.SelectedIndices.Count == 0)
-            {
-                SelectionsListView.Items.Clear();
-            }
-            else
+            // The filter list is emptied first, then refilled from the selected source.
+            SelectionsListView.Items.Clear();
+            if ( SourceListView.SelectedIndices.Count != 0)
             {
                 ConnectionInfo sourceItem = _Task.SourceList[SourceListView.SelectedIndices[0]];
                 System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();

@@ -571,9 +571,10 @@ namespace sync
                                 sub = _Task.Target.DirectorySeperator + sub;
                             }
 
+                            // The target interferes when it lies in an included folder or holds one.
                             foreach (string inc in _Task[source].Include)
                             {
-                                if (inc.StartsWith(sub))
+                                if (inc.StartsWith(sub) || sub.StartsWith(inc))
                                 {
                                     return source;
                                 }
