@@ -156,6 +156,7 @@ namespace sync
                 SyncGUI(false);
                 _cancel = false;
                 _autosync = autosync;
+                _realtime = false;
                 _running = true;
                 _error = false;
                 if (AnalysisStarted != null) {
@@ -659,11 +660,11 @@ namespace sync
 
         private Bitmap GetIconForFileType(string FileExt, Size size)
         {
-            string filepath = My.MyProject.Computer.FileSystem.SpecialDirectories.Temp + "\\" + GetRandomString(10) + FileExt;
+            string filepath = My.MyProject.Computer.FileSystem.SpecialDirectories.Temp + System.IO.Path.DirectorySeparatorChar + GetRandomString(10) + FileExt;
             // Retry with a new random name until no file of that name exists, so an existing temp
             // file is never overwritten.
             while (My.MyProject.Computer.FileSystem.FileExists(filepath)) {
-                filepath = My.MyProject.Computer.FileSystem.SpecialDirectories.Temp + "\\" + GetRandomString(10) + FileExt;
+                filepath = My.MyProject.Computer.FileSystem.SpecialDirectories.Temp + System.IO.Path.DirectorySeparatorChar + GetRandomString(10) + FileExt;
             }
             // The associated icon is read from a real file. So an empty file with the wanted
             // extension is created in the temp folder, its icon is taken, and the file is removed.

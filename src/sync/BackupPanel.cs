@@ -226,6 +226,7 @@ namespace sync
 				SyncGUI(false);
 				_cancel = false;
                 _autosync = autosync;
+                _realtime = false;
                 _running = true;
                 _error = false;
 				
@@ -287,7 +288,7 @@ namespace sync
 				_cancel = true;
 			}
 			SetTotalStatus("Total Status: Comparing source file structures");
-            if (!_analyser.Cancelled){
+            if (!_analyser.Cancelled & !_error){
             	if (_realtime) {
             		this._task.Tree.Initialise();
             		// In realtime mode a root that is Equal or Skip means nothing needs copying.
@@ -678,9 +679,9 @@ namespace sync
         /// </summary>
         private Bitmap GetIconForFileType(string FileExt, Size size)
         {
-            string str = sync.My.MyProject.Computer.FileSystem.SpecialDirectories.Temp + @"\" + GetRandomString(10) + FileExt;
+            string str = sync.My.MyProject.Computer.FileSystem.SpecialDirectories.Temp + System.IO.Path.DirectorySeparatorChar + GetRandomString(10) + FileExt;
             while (sync.My.MyProject.Computer.FileSystem.FileExists(str)) {
-                str = sync.My.MyProject.Computer.FileSystem.SpecialDirectories.Temp + @"\" + GetRandomString(10) + FileExt;
+                str = sync.My.MyProject.Computer.FileSystem.SpecialDirectories.Temp + System.IO.Path.DirectorySeparatorChar + GetRandomString(10) + FileExt;
             }
 
             try {

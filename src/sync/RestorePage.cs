@@ -7,7 +7,9 @@ namespace sync {
     /// </summary>
     public class RestorePage : MyTabPage {
         internal virtual RestorePanel AnalysePanel1 { get; set; }
-        public RestorePage() {}
+        public RestorePage() {
+            InitializeComponent();
+        }
 
         public void InitializeComponent() {
             SuspendLayout();

@@ -225,7 +225,8 @@ namespace sync
         {
             _task = task;
             _taskid = task.Info.TaskID;
-            _backupinfo = (PreviousBackupInfo)_task.Info.Tag;
+            // Backups gives a single entry when the task holds no backup info.
+            _backupinfo = Backups;
             if (_backupinfo != null)
             {
                 // Defaults to the index stored with the backup info, or 0 when there is none.
@@ -803,9 +804,9 @@ namespace sync
         /// </summary>
         private Bitmap GetIconForFileType(string FileExt, Size size)
         {
-            string fileName = My.MyProject.Computer.FileSystem.SpecialDirectories.Temp + "\\" + GetRandomString(10) + FileExt;
+            string fileName = My.MyProject.Computer.FileSystem.SpecialDirectories.Temp + System.IO.Path.DirectorySeparatorChar + GetRandomString(10) + FileExt;
             while (My.MyProject.Computer.FileSystem.FileExists(fileName))
-                fileName = My.MyProject.Computer.FileSystem.SpecialDirectories.Temp + "\\" + GetRandomString(10) + FileExt;
+                fileName = My.MyProject.Computer.FileSystem.SpecialDirectories.Temp + System.IO.Path.DirectorySeparatorChar + GetRandomString(10) + FileExt;
             System.IO.FileStream fs = new System.IO.FileStream(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write);
             fs.Close();
             Bitmap result = GetIconFromFile(fileName, size);

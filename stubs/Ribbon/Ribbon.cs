@@ -118,7 +118,7 @@ namespace System.Windows.Forms
     /// </summary>
     public class Ribbon : Control
     {
-        private const int CaptionHeight = 24, PanelHeight = 86, ButtonMinWidth = 52;
+        private const int CaptionHeight = 24, PanelHeight = 86, ButtonMinWidth = 46;
         private readonly List<KeyValuePair<Rectangle, object>> _hits = new List<KeyValuePair<Rectangle, object>>();
         private readonly ToolTip _tooltip = new ToolTip();
         private readonly RibbonProfesionalRendererColorTable _colors = new RibbonProfessionalRenderer().ColorTable;
@@ -212,7 +212,7 @@ namespace System.Windows.Forms
                         g.DrawString((button.Text ?? "") + (button.Style == RibbonButtonStyle.DropDown ? " \u25BE" : ""), Font,
                             button.Enabled ? text : grey, new RectangleF(rect.X, rect.Y + 40, rect.Width, rect.Height - 40), format);
                         _hits.Add(new KeyValuePair<Rectangle, object>(rect, button));
-                        x += w + 4;
+                        x += w + 2;
                     }
                     int panelwidth = Math.Max(x - start, (int)g.MeasureString(panel.Text ?? "", Font).Width + 8) + 4;
                     var caption = new StringFormat { Alignment = StringAlignment.Center };

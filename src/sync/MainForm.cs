@@ -1,0 +1,447 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.VisualBasic;
+
+namespace sync
+{
+    /// <summary>
+    /// The main window: a ribbon with the Home tab and one tab per open task, over the home page
+    /// (the task list) and one page per open task. BaseForm creates it and learns of the tasks,
+    /// the settings and each task's start and finish through its events.
+    /// </summary>
+    public class MainForm : Form
+    {
+        public delegate void ClosingFormEventHandler();
+        public delegate void TaskStartEventHandler(string id);
+        public delegate void TaskFinishEventHandler(string id);
+        public delegate void TasksChangeEventHandler(ref TaskList tasks);
+        public delegate void ConfigChangeEventHandler(int maxtasks, bool domissedtasks);
+        public delegate void TabCallback(ref RibbonTab tab);
+
+        public event ClosingFormEventHandler ClosingForm;
+        public event TaskStartEventHandler TaskStart;
+        public event TaskFinishEventHandler TaskFinish;
+        public event TasksChangeEventHandler TasksChange;
+        public event ConfigChangeEventHandler ConfigChange;
+
+        private readonly BaseForm _base;
+        private readonly FileInfo _configfile = GlobalMethods.GetFileInfo("config.cfg");
+        private Config _config;
+        private readonly Ribbon _ribbon = new Ribbon();
+        private readonly RibbonTab _hometab = new RibbonTab { Text = "Home" };
+        private readonly MyTabControl _tabs = new MyTabControl { Dock = DockStyle.Fill };
+        private readonly MyTabPage _homepage = new MyTabPage();
+        private readonly TaskPanel _taskpanel = new TaskPanel { Dock = DockStyle.Fill };
+        private readonly Dictionary<RibbonTab, MyTabPage> _pages = new Dictionary<RibbonTab, MyTabPage>();
+        /// <summary>Tasks whose start was reported and whose finish was not yet.</summary>
+        private readonly HashSet<string> _running = new HashSet<string>();
+        private RibbonButton _analyse, _run, _restore, _recent;
+        private bool _exit;
+
+        public MainForm(ref BaseForm @base)
+        {
+            _base = @base;
+            Text = Application.ProductName;
+            Icon = My.Resources.Resources.logo;
+            Size = new Size(960, 660);
+            _config = ReadConfig();
+            ApplyConfig();
+            if (!_config.LastSize.IsEmpty)
+            {
+                StartPosition = FormStartPosition.Manual;
+                Size = _config.LastSize;
+                Location = _config.LastLocation;
+            }
+            if (_config.LastWindowsState == FormWindowState.Maximized)
+                WindowState = FormWindowState.Maximized;
+
+            BuildHomeTab();
+            _ribbon.Tabs.Add(_hometab);
+            _ribbon.ActiveTabChanged += (s, e) => _tabs.SelectedTab = _ribbon.ActiveTab == null || _ribbon.ActiveTab == _hometab ? _homepage : _pages[_ribbon.ActiveTab];
+            _homepage.Controls.Add(_taskpanel);
+            _tabs.AddTab(_homepage);
+            _tabs.SelectedTab = _homepage;
+            Controls.Add(_tabs);
+            Controls.Add(_ribbon);
+
+            _taskpanel.TasksChange += TaskPanelTasksChange;
+            _taskpanel.SelectedChange += (id, backup) =>
+            {
+                _analyse.Enabled = _run.Enabled = id != "";
+                _restore.Enabled = id != "" && backup;
+            };
+            Load += MainForm_Load;
+        }
+
+        /// <summary>
+        /// BaseForm wires its handlers after the constructor, so the task list and settings are
+        /// handed on from here.
+        /// </summary>
+        private void MainForm_Load(object sender, EventArgs e)
+        {
+            OpenTaskList(_config.LastTaskList ?? GlobalMethods.GetFileString("tasks.lst"));
+            ConfigChange?.Invoke(_config.MaxRunningTasks, _config.RunMissedTaskes);
+            if (_config.StartMinimized)
+                BeginInvoke((MethodInvoker)Hide);
+        }
+
+        #region "Ribbon"
+        private RibbonButton Button(RibbonPanel panel, string text, Image image, string tip, EventHandler click)
+        {
+            RibbonButton button = new RibbonButton { Text = text, Image = image, ToolTip = tip, MinSizeMode = RibbonElementSizeMode.Large };
+            button.Click += click;
+            panel.Items.Add(button);
+            return button;
+        }
+
+        private void BuildHomeTab()
+        {
+            RibbonPanel task = new RibbonPanel { Text = "Task" };
+            Button(task, "New", My.Resources.Resources.folder48, "Make a new task with the wizard.", (s, e) => _taskpanel.AddTask());
+            Button(task, "Edit", My.Resources.Resources.folder48, "Change the selected task.", (s, e) => _taskpanel.EditTask());
+            Button(task, "Delete", My.Resources.Resources.closeX32, "Remove the selected task.", (s, e) => _taskpanel.RemoveTask());
+            Button(task, "Schedule", My.Resources.Resources.folder48, "Set when the selected task runs.", (s, e) => _taskpanel.ScheduleTask());
+            Button(task, "Import", My.Resources.Resources.down16, "Add a task from a task file.", Import_Click);
+
+            RibbonPanel list = new RibbonPanel { Text = "Task List" };
+            Button(list, "Open", My.Resources.Resources.folder48, "Open a task list.", Open_Click);
+            Button(list, "Save", My.Resources.Resources.folder48, "Save the task list as a new file.", Save_Click);
+            _recent = Button(list, "Recent", My.Resources.Resources.folder48, "Open a task list used before.", null);
+            _recent.Style = RibbonButtonStyle.DropDown;
+
+            RibbonPanel action = new RibbonPanel { Text = "Action" };
+            _analyse = Button(action, "Analyse", My.Resources.Resources.analyse32, "Analyse the selected task.", (s, e) => StartSelected(false, false));
+            _run = Button(action, "Run", My.Resources.Resources.sync32, "Analyse and run the selected task.", (s, e) => StartSelected(true, false));
+            _restore = Button(action, "Restore", My.Resources.Resources.folder48, "Restore files from the selected backup task.", (s, e) => StartSelected(false, true));
+            _analyse.Enabled = _run.Enabled = _restore.Enabled = false;
+
+            RibbonPanel program = new RibbonPanel { Text = "Program" };
+            Button(program, "E-mail", My.Resources.Resources.wmail16, "Settings for the e-mail notices.", Email_Click);
+            Button(program, "Options", My.Resources.Resources.folder48, "Program options.", Options_Click);
+            Button(program, "Upgrade", My.Resources.Resources.logo.ToBitmap(), "Upgrade or activate this copy.", Upgrade_Click);
+            Button(program, "About", My.Resources.Resources.logo.ToBitmap(), "About this program.", (s, e) => My.MyProject.Forms.AboutForm.ShowDialog(this));
+            Button(program, "Exit", My.Resources.Resources.closeX32, "Close the program.", (s, e) => Close(true));
+
+            _hometab.Panels.Add(task);
+            _hometab.Panels.Add(list);
+            _hometab.Panels.Add(action);
+            _hometab.Panels.Add(program);
+        }
+
+        /// <summary>The recent lists from Config as rows of the Recent drop-down.</summary>
+        private void FillRecent()
+        {
+            _recent.DropDownItems.Clear();
+            for (int i = 0; i < _config.RecentTasksCount; i++)
+            {
+                RibbonButton row = new RibbonButton { Text = _config[i], Tag = _config[i] };
+                row.Click += (s, e) => OpenTaskList((string)((RibbonButton)s).Tag);
+                _recent.DropDownItems.Add(row);
+            }
+        }
+        #endregion
+
+        #region "Settings and task lists"
+        private Config ReadConfig()
+        {
+            try
+            {
+                if (_configfile.Exists)
+                    return (Config)Serializer.read(_configfile.FullName);
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.HandleError(ex, "");
+            }
+            return new Config();
+        }
+
+        private void SaveConfig()
+        {
+            if (WindowState == FormWindowState.Normal)
+            {
+                _config.LastSize = Size;
+                _config.LastLocation = Location;
+            }
+            if (WindowState != FormWindowState.Minimized)
+                _config.LastWindowsState = WindowState;
+            try
+            {
+                _configfile.Directory.Create();
+                object config = _config;
+                Serializer.write(_configfile.FullName, ref config);
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.HandleError(ex, "");
+            }
+        }
+
+        /// <summary>Hands the reconnect and log settings and the priority on.</summary>
+        private void ApplyConfig()
+        {
+            GlobalMethods.LogSize = _config.LogSize;
+            GlobalMethods.MaxReconnects = _config.MaxReconnects;
+            GlobalMethods.ReconnectWait = _config.ReconnectWait;
+            try
+            {
+                _config.Priority = _config.Priority;
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.HandleError(ex, "");
+            }
+        }
+
+        private void OpenTaskList(string path)
+        {
+            FileInfo file = new FileInfo(path);
+            file.Directory.Create();
+            _config.SetTask(file.FullName);
+            _taskpanel.SetTasks(file);
+            FillRecent();
+            SaveConfig();
+        }
+
+        /// <summary>Saves the list and hands it on to BaseForm's scheduler.</summary>
+        private void TaskPanelTasksChange(ref TaskList tasks)
+        {
+            _taskpanel.SaveTaskList();
+            TasksChange?.Invoke(ref tasks);
+        }
+
+        private void Import_Click(object sender, EventArgs e)
+        {
+            using (OpenFileDialog dialog = new OpenFileDialog { Filter = "Task files (*.tsk)|*.tsk|All files|*.*", Title = "Import a task" })
+            {
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                    _taskpanel.AddTask(new FileInfo(dialog.FileName));
+            }
+        }
+
+        private void Open_Click(object sender, EventArgs e)
+        {
+            using (OpenFileDialog dialog = new OpenFileDialog { Filter = "Task lists (*.lst)|*.lst|All files|*.*", Title = "Open a task list" })
+            {
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                    OpenTaskList(dialog.FileName);
+            }
+        }
+
+        private void Save_Click(object sender, EventArgs e)
+        {
+            using (SaveFileDialog dialog = new SaveFileDialog { Filter = "Task lists (*.lst)|*.lst|All files|*.*", Title = "Save the task list", DefaultExt = "lst" })
+            {
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                {
+                    _taskpanel.SaveTaskList(new FileInfo(dialog.FileName));
+                    OpenTaskList(dialog.FileName);
+                }
+            }
+        }
+
+        private void Email_Click(object sender, EventArgs e)
+        {
+            using (EmailForm form = new EmailForm())
+            {
+                form.initialise(_config.MailSettings);
+                if (form.ShowDialog(this) == DialogResult.OK)
+                {
+                    _config.MailSettings = form.getSettings();
+                    SaveConfig();
+                }
+            }
+        }
+
+        private void Options_Click(object sender, EventArgs e)
+        {
+            using (OptionsForm form = new OptionsForm(_config))
+            {
+                if (form.ShowDialog(this) == DialogResult.OK)
+                {
+                    ApplyConfig();
+                    SaveConfig();
+                    ConfigChange?.Invoke(_config.MaxRunningTasks, _config.RunMissedTaskes);
+                }
+            }
+        }
+
+        private void Upgrade_Click(object sender, EventArgs e)
+        {
+            My.MySettingsProperty.Settings.version = (int)Register.main.Upgrade((Register.main.versiontype)My.MySettingsProperty.Settings.version, !My.MySettingsProperty.Settings.useappdata, Application.ProductVersion, false, "");
+        }
+        #endregion
+
+        #region "Task tabs"
+        private void StartSelected(bool autosync, bool restore)
+        {
+            int index = _taskpanel.SelectedIndex();
+            if (index >= 0)
+                StartTask(_taskpanel.GetTaskID(index), false, autosync, false, restore, false);
+        }
+
+        private IEnumerable<IProcessTab> OpenTabs
+        {
+            get { return _pages.Keys.OfType<IProcessTab>(); }
+        }
+
+        /// <summary>
+        /// Opens the task in a new page and ribbon tab and starts it: sync methods in an
+        /// AnalysePanel, backups in a BackupPanel, a restore in a RestorePage. A task already open
+        /// is only brought forward.
+        /// </summary>
+        public void StartTask(string id, bool scheduled, bool autosync, bool runall, bool restore, bool realtime)
+        {
+            if (InvokeRequired)
+            {
+                Invoke((MethodInvoker)(() => StartTask(id, scheduled, autosync, runall, restore, realtime)));
+                return;
+            }
+            if (GoToTab(id))
+                return;
+            Task task = _taskpanel.GetTask(id);
+            MyTabPage page;
+            RibbonTab tab;
+            IProcessPanel panel;
+            if (restore)
+            {
+                RestorePage restorepage = new RestorePage();
+                RestorePanel restorepanel = restorepage.AnalysePanel1;
+                restorepanel.SetTask(ref task);
+                RestoreTab restoretab = new RestoreTab(ref restorepanel, CloseTab);
+                restoretab.InitializeComponent();
+                page = restorepage;
+                tab = restoretab;
+                panel = null;
+            }
+            else
+            {
+                panel = task.Info.Type == TaskInfo.TaskType.Backup ? (IProcessPanel)new BackupPanel() : new AnalysePanel();
+                panel.Dock = DockStyle.Fill;
+                panel.SetTask(ref task);
+                page = new MyTabPage();
+                page.Controls.Add((Control)panel);
+                AnalyseTab analysetab = new AnalyseTab(ref panel, CloseTab, scheduled, runall);
+                analysetab.InitializeComponent();
+                tab = analysetab;
+            }
+            IProcessTab process = (IProcessTab)tab;
+            process.AnalysisStarted += Started;
+            process.SyncStarted += Started;
+            process.AnalysisFinished += Finished;
+            process.SyncFinished += Finished;
+            process.TaskCancelled += (taskid, byuser) => Finished(taskid);
+            _pages[tab] = page;
+            _tabs.AddTab(page);
+            _ribbon.Tabs.Add(tab);
+            _ribbon.ActiveTab = tab;
+            if (panel != null)
+                panel.Analyse(autosync);
+        }
+
+        private void CloseTab(ref RibbonTab tab)
+        {
+            if (InvokeRequired)
+            {
+                RibbonTab closing = tab;
+                Invoke((MethodInvoker)(() => CloseTab(ref closing)));
+                return;
+            }
+            string id = ((IProcessTab)tab).TaskID;
+            MyTabPage page = _pages[tab];
+            _pages.Remove(tab);
+            tab.Dispose();
+            _tabs.RemoveTabAt(_tabs.TabPages.IndexOf(page));
+            _ribbon.ActiveTab = _hometab;
+            Finished(id);
+        }
+
+        private void Started(string id)
+        {
+            if (_running.Add(id))
+                TaskStart?.Invoke(id);
+        }
+
+        /// <summary>The task list shows the task's new result, and the scheduler hears of the finish.</summary>
+        private void Finished(string id)
+        {
+            if (!_running.Remove(id))
+                return;
+            _taskpanel.RefreshItems();
+            _taskpanel.SaveTaskList();
+            TaskFinish?.Invoke(id);
+        }
+
+        public bool GoToTab(string id)
+        {
+            RibbonTab tab = _pages.Keys.FirstOrDefault(t => ((IProcessTab)t).TaskID == id);
+            if (tab == null)
+                return false;
+            _ribbon.ActiveTab = tab;
+            return true;
+        }
+
+        public bool GoToHome()
+        {
+            _ribbon.ActiveTab = _hometab;
+            return true;
+        }
+
+        public string GetTaskName(string id)
+        {
+            return _taskpanel.GetTaskName(id);
+        }
+        #endregion
+
+        #region "Showing and closing"
+        public new void Show()
+        {
+            base.Show();
+            if (WindowState == FormWindowState.Minimized)
+                WindowState = FormWindowState.Normal;
+            Activate();
+        }
+
+        public bool EndSession(ref Message m)
+        {
+            return _base.EndSession(ref m);
+        }
+
+        /// <summary>
+        /// Close(false) hides the window to the tray. Close(true) ends the program: with tasks
+        /// running it asks first, then stops their tabs and saves the settings.
+        /// </summary>
+        public void Close(bool exit)
+        {
+            if (!exit)
+            {
+                Hide();
+                return;
+            }
+            if (_running.Count > 0 && Interaction.MsgBox("Tasks are still running. Stop them and exit?", MsgBoxStyle.YesNo | MsgBoxStyle.Question, "Exit") != MsgBoxResult.Yes)
+                return;
+            _exit = true;
+            SaveConfig();
+            ClosingForm?.Invoke();
+            foreach (IProcessTab tab in OpenTabs.ToList())
+                tab.Kill();
+            base.Close();
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            if (!_exit && e.CloseReason == CloseReason.UserClosing)
+            {
+                e.Cancel = true;
+                Hide();
+                return;
+            }
+            base.OnFormClosing(e);
+        }
+        #endregion
+    }
+}
