@@ -854,8 +854,11 @@ namespace sync
                     // Version 0 is the free edition here. Left plus right file counts over 100,
                     // e.g. 60 + 50 = 110, open the upgrade dialog, and its result is stored as the
                     // new version. This call returns without syncing even after an upgrade, so
-                    // Sync must be started again.
+                    // Sync must be started again; an automatic run ends as an error.
                     My.MySettingsProperty.Settings.version = (int)Register.main.Upgrade(Register.main.versiontype.Free, !My.MySettingsProperty.Settings.useappdata, Application.ProductVersion, true, "No more than 100 items in a task\r\nNo more than 3 tasks\r\n\r\n");
+                    // A run that was started for the user ends here, so its tab does not wait.
+                    if (_autosync && Cancelled != null)
+                        Cancelled(_taskid, false);
                     return;
                 }
 

@@ -812,6 +812,9 @@ namespace sync
                 // instead of backing up. The dialog's result is stored as the new version.
                 if (sync.My.MySettingsProperty.Settings.version == 0 && (_task.Tree.LeftFiles + _task.Tree.RightFiles) > 100) {
                     sync.My.MySettingsProperty.Settings.version = (int)Register.main.Upgrade(Register.main.versiontype.Free, !sync.My.MySettingsProperty.Settings.useappdata, Application.ProductVersion, true, "No more than 100 items in a task" + Constants.vbCrLf + "No more than 3 tasks" + Constants.vbCrLf + Constants.vbCrLf);
+                    // A run that was started for the user ends here, so its tab does not wait.
+                    if (_autosync && CancelledEvent != null)
+                        CancelledEvent(_taskid, false);
                     return ;
 				}
                 // The start time feeds the elapsed time and speed shown by Timer1_Tick.

@@ -37,14 +37,23 @@ namespace sync
         private readonly MyTabPage _homepage = new MyTabPage();
         private readonly TaskPanel _taskpanel = new TaskPanel { Dock = DockStyle.Fill };
         private readonly Dictionary<RibbonTab, MyTabPage> _pages = new Dictionary<RibbonTab, MyTabPage>();
+        private readonly Dictionary<RibbonTab, IProcessPanel> _panels = new Dictionary<RibbonTab, IProcessPanel>();
         /// <summary>Tasks whose start was reported and whose finish was not yet.</summary>
         private readonly HashSet<string> _running = new HashSet<string>();
+        /// <summary>Real-time tasks, analysed again after every run until they are stopped.</summary>
+        private readonly HashSet<string> _realtime = new HashSet<string>();
+        /// <summary>Run all: the tasks still to run, and the one running.</summary>
+        private readonly Queue<string> _runall = new Queue<string>();
+        private string _runallcurrent;
+        private readonly MiniForm _mini;
         private RibbonButton _analyse, _run, _restore, _recent;
         private bool _exit;
 
         public MainForm(ref BaseForm @base)
         {
             _base = @base;
+            MainForm self = this;
+            _mini = new MiniForm(ref self);
             Text = Application.ProductName;
             Icon = My.Resources.Resources.logo;
             Size = new Size(960, 660);
@@ -117,6 +126,7 @@ namespace sync
             _analyse = Button(action, "Analyse", My.Resources.Resources.analyse32, "Analyse the selected task.", (s, e) => StartSelected(false, false));
             _run = Button(action, "Run", My.Resources.Resources.sync32, "Analyse and run the selected task.", (s, e) => StartSelected(true, false));
             _restore = Button(action, "Restore", My.Resources.Resources.folder48, "Restore files from the selected backup task.", (s, e) => StartSelected(false, true));
+            Button(action, "Run All", My.Resources.Resources.sync32, "Run every task, one after another.", RunAll_Click);
             _analyse.Enabled = _run.Enabled = _restore.Enabled = false;
 
             RibbonPanel program = new RibbonPanel { Text = "Program" };
@@ -316,7 +326,7 @@ namespace sync
                 restoretab.InitializeComponent();
                 page = restorepage;
                 tab = restoretab;
-                panel = null;
+                panel = restorepanel;
             }
             else
             {
@@ -325,22 +335,63 @@ namespace sync
                 panel.SetTask(ref task);
                 page = new MyTabPage();
                 page.Controls.Add((Control)panel);
-                AnalyseTab analysetab = new AnalyseTab(ref panel, CloseTab, scheduled, runall);
+                // A real-time tab stays open between runs, so it is not a closing scheduled one.
+                AnalyseTab analysetab = new AnalyseTab(ref panel, CloseTab, scheduled && !realtime, runall);
                 analysetab.InitializeComponent();
                 tab = analysetab;
             }
             IProcessTab process = (IProcessTab)tab;
-            process.AnalysisStarted += Started;
-            process.SyncStarted += Started;
-            process.AnalysisFinished += Finished;
-            process.SyncFinished += Finished;
-            process.TaskCancelled += (taskid, byuser) => Finished(taskid);
+            process.AnalysisStarted += taskid => { Started(taskid); _mini.AnalysisStart(taskid); };
+            process.SyncStarted += taskid => { Started(taskid); if (restore) _mini.RestoreStart(taskid); else _mini.SyncStart(taskid); };
+            process.AnalysisTransition += taskid => { Started(taskid); _mini.SyncStart(taskid); };
+            // A backup panel reports its analysis also when the run goes on to copy.
+            process.AnalysisFinished += taskid => { if (!panel.Running) { _mini.AnalysisFinished(taskid); Finished(taskid); } };
+            process.SyncFinished += SyncFinished;
+            process.TaskCancelled += (taskid, byuser) => { _realtime.Remove(taskid); _mini.Cancelled(taskid, byuser); Finished(taskid, !byuser); };
             _pages[tab] = page;
+            _panels[tab] = panel;
             _tabs.AddTab(page);
             _ribbon.Tabs.Add(tab);
             _ribbon.ActiveTab = tab;
-            if (panel != null)
+            if (realtime)
+            {
+                _realtime.Add(id);
+                panel.ReAnalyse(true);
+            }
+            else if (!restore)
                 panel.Analyse(autosync);
+        }
+
+        /// <summary>A real-time task is analysed again; any other has finished.</summary>
+        private void SyncFinished(string id)
+        {
+            _mini.SyncFinished(id);
+            RibbonTab tab = _pages.Keys.FirstOrDefault(t => ((IProcessTab)t).TaskID == id);
+            if (_realtime.Contains(id) && tab != null)
+                BeginInvoke((MethodInvoker)(() => _panels[tab].ReAnalyse(true)));
+            else
+                Finished(id);
+        }
+
+        private void RunAll_Click(object sender, EventArgs e)
+        {
+            for (int i = 0; i < _taskpanel.TaskCount(); i++)
+                if (!_runall.Contains(_taskpanel.GetTaskID(i)))
+                    _runall.Enqueue(_taskpanel.GetTaskID(i));
+            RunNext();
+        }
+
+        /// <summary>Starts the next task of Run all when none of them is running.</summary>
+        private void RunNext()
+        {
+            while (_runallcurrent == null && _runall.Count > 0)
+            {
+                string id = _runall.Dequeue();
+                if (_running.Contains(id))
+                    continue;
+                _runallcurrent = id;
+                StartTask(id, false, true, true, false, false);
+            }
         }
 
         private void CloseTab(ref RibbonTab tab)
@@ -354,6 +405,9 @@ namespace sync
             string id = ((IProcessTab)tab).TaskID;
             MyTabPage page = _pages[tab];
             _pages.Remove(tab);
+            _panels.Remove(tab);
+            _realtime.Remove(id);
+            _mini.RemoveItem(id);
             tab.Dispose();
             _tabs.RemoveTabAt(_tabs.TabPages.IndexOf(page));
             _ribbon.ActiveTab = _hometab;
@@ -362,18 +416,71 @@ namespace sync
 
         private void Started(string id)
         {
-            if (_running.Add(id))
-                TaskStart?.Invoke(id);
+            if (!_running.Add(id))
+                return;
+            if (!Visible)
+                _mini.Show();
+            TaskInfo info = _taskpanel.GetTask(id).Info;
+            if (info.EnableStartNotification)
+                Notify(info, "Task " + info.Name + " started", "The task " + info.Name + " started at " + DateTime.Now + ".");
+            TaskStart?.Invoke(id);
         }
 
-        /// <summary>The task list shows the task's new result, and the scheduler hears of the finish.</summary>
-        private void Finished(string id)
+        /// <summary>
+        /// The task list shows the task's new result, the task's e-mail notices go out, and the
+        /// scheduler hears of the finish.
+        /// </summary>
+        private void Finished(string id, bool error = false)
         {
             if (!_running.Remove(id))
                 return;
             _taskpanel.RefreshItems();
             _taskpanel.SaveTaskList();
+            TaskInfo info = _taskpanel.GetTask(id).Info;
+            string result = error ? "ended with an error" : "finished (" + info.State + ")";
+            if (info.EnableEndNotification || (error && info.EnableErrorNotification))
+                Notify(info, "Task " + info.Name + " " + result, "The task " + info.Name + " " + result + " at " + DateTime.Now + ".");
+            if (info.EnableSummaryNotification)
+                Notify(info, "Task " + info.Name + " summary", "The task " + info.Name + " " + result + ".\r\n\r\n"
+                    + "Source: " + info.LeftFiles + " files, " + info.LeftFolders + " folders, " + info.LeftSize + " bytes.\r\n"
+                    + "Target: " + info.RightFiles + " files, " + info.RightFolders + " folders, " + info.RightSize + " bytes.\r\n");
             TaskFinish?.Invoke(id);
+            if (id == _runallcurrent)
+            {
+                _runallcurrent = null;
+                RunNext();
+            }
+        }
+
+        /// <summary>
+        /// Sends a notice to the task's address through the e-mail settings, away from the
+        /// window's thread; a mail that fails is logged.
+        /// </summary>
+        private void Notify(TaskInfo info, string subject, string body)
+        {
+            if (string.IsNullOrEmpty(info.Email))
+                return;
+            MailSettings settings = (MailSettings)_config.MailSettings.Clone();
+            string to = info.Email;
+            new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    using (System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage(settings.address, to, subject, body))
+                    using (System.Net.Mail.SmtpClient client = new System.Net.Mail.SmtpClient(settings.server, settings.port))
+                    {
+                        client.Timeout = settings.timeout * 1000;
+                        client.EnableSsl = settings.ssl;
+                        if (settings.requireAuthentication)
+                            client.Credentials = new System.Net.NetworkCredential(settings.username, settings.password);
+                        client.Send(mail);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    ErrorHandler.HandleError(ex, "");
+                }
+            }) { IsBackground = true }.Start();
         }
 
         public bool GoToTab(string id)
@@ -400,10 +507,19 @@ namespace sync
         #region "Showing and closing"
         public new void Show()
         {
+            _mini.Hide();
             base.Show();
             if (WindowState == FormWindowState.Minimized)
                 WindowState = FormWindowState.Normal;
             Activate();
+        }
+
+        /// <summary>Hides the window; the mini window shows the tasks that have a tab.</summary>
+        private void HideToTray()
+        {
+            Hide();
+            if (_pages.Count > 0)
+                _mini.Show();
         }
 
         public bool EndSession(ref Message m)
@@ -419,7 +535,7 @@ namespace sync
         {
             if (!exit)
             {
-                Hide();
+                HideToTray();
                 return;
             }
             if (_running.Count > 0 && Interaction.MsgBox("Tasks are still running. Stop them and exit?", MsgBoxStyle.YesNo | MsgBoxStyle.Question, "Exit") != MsgBoxResult.Yes)
@@ -429,6 +545,7 @@ namespace sync
             ClosingForm?.Invoke();
             foreach (IProcessTab tab in OpenTabs.ToList())
                 tab.Kill();
+            _mini.Close(true);
             base.Close();
         }
 
@@ -437,7 +554,7 @@ namespace sync
             if (!_exit && e.CloseReason == CloseReason.UserClosing)
             {
                 e.Cancel = true;
-                Hide();
+                HideToTray();
                 return;
             }
             base.OnFormClosing(e);

@@ -1,0 +1,135 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace sync.Tests
+{
+    /// <summary>
+    /// The program as it starts: BaseForm, the tray scheduler, with the main window it opens.
+    /// Its settings and task list are kept in a test folder, named as the application data folder.
+    /// </summary>
+    [Collection("Windows Forms")]
+    public class SchedulerTests
+    {
+        [Fact]
+        public void AVolumeArrivalRunsTheTaskSetToRunOnDiskInsertAndMailsItsEnd()
+        {
+            using (Folders f = new Folders())
+            {
+                string left = f.Dir("left"), right = f.Dir("right");
+                f.Write("left/a.txt", "alpha");
+                TaskInfo info = f.NewTask(TaskInfo.TaskMethod.OnewayUpdate, left, right).Info;
+                info.ScheduleInfo = new TaskScheduleInfo(TaskScheduleInfo.ScheduleFrequency.Manual, false, false, true, false);
+                info.Email = "owner@example.org";
+                info.EnableEndNotification = true;
+                System.Net.Sockets.TcpListener smtp = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                smtp.Start();
+                System.Threading.Tasks.Task<string> mail = System.Threading.Tasks.Task.Run(() => Receive(smtp));
+                string appdata = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", f.Dir("appdata"));
+                bool tabsclosed = false;
+                try
+                {
+                    object list = new TaskList { info };
+                    Serializer.write(GlobalMethods.GetFileString("tasks.lst"), ref list);
+                    Config settings = new Config();
+                    settings.MailSettings.address = "sync@example.org";
+                    settings.MailSettings.server = "127.0.0.1";
+                    settings.MailSettings.port = ((System.Net.IPEndPoint)smtp.LocalEndpoint).Port;
+                    object config = settings;
+                    Serializer.write(GlobalMethods.GetFileString("config.cfg"), ref config);
+                    Thread ui = new Thread(() =>
+                    {
+                        BaseForm scheduler = new BaseForm();
+                        System.Windows.Forms.Timer driver = new System.Windows.Forms.Timer { Interval = 500 };
+                        int step = 0;
+                        driver.Tick += (s, e) =>
+                        {
+                            MainForm main = Application.OpenForms.OfType<MainForm>().Single();
+                            if (step++ == 0)
+                                VolumeArrives(scheduler, 'E');
+                            else if (mail.IsCompleted || step > 60)
+                            {
+                                driver.Stop();
+                                Thread.Sleep(500);
+                                Application.DoEvents();
+                                tabsclosed = Controls(main).OfType<Ribbon>().Single().Tabs.Count == 1;
+                                main.Close(true);
+                            }
+                        };
+                        scheduler.Load += (s, e) => driver.Start();
+                        Application.Run(scheduler);
+                    });
+                    ui.SetApartmentState(ApartmentState.STA);
+                    ui.Start();
+                    Assert.True(ui.Join(60000), "the program did not end");
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_DATA_HOME", appdata);
+                }
+
+                Assert.Equal("alpha", File.ReadAllText(Path.Combine(right, "a.txt")));
+                Assert.True(tabsclosed, "the scheduled tab stayed open");
+                Assert.True(mail.Wait(10000), "no mail came");
+                Assert.Contains("To: owner@example.org", mail.Result);
+                Assert.Contains("finished (Complete)", mail.Result);
+                smtp.Stop();
+            }
+        }
+
+        /// <summary>Takes one mail as an SMTP server does and gives its text.</summary>
+        private static string Receive(System.Net.Sockets.TcpListener listener)
+        {
+            using (System.Net.Sockets.TcpClient client = listener.AcceptTcpClient())
+            using (StreamReader reader = new StreamReader(client.GetStream()))
+            using (StreamWriter writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" })
+            {
+                System.Text.StringBuilder text = new System.Text.StringBuilder();
+                writer.WriteLine("220 ready");
+                for (string line = reader.ReadLine(); line != null && !line.StartsWith("QUIT"); line = reader.ReadLine())
+                {
+                    if (line.StartsWith("DATA"))
+                    {
+                        writer.WriteLine("354 go on");
+                        for (line = reader.ReadLine(); line != "."; line = reader.ReadLine())
+                            text.AppendLine(line);
+                    }
+                    writer.WriteLine("250 ok");
+                }
+                writer.WriteLine("221 bye");
+                return text.ToString();
+            }
+        }
+
+        /// <summary>Hands the window the notice Windows sends when a volume is mounted at the drive.</summary>
+        private static void VolumeArrives(Form form, char drive)
+        {
+            IntPtr volume = Marshal.AllocHGlobal(18);
+            try
+            {
+                Marshal.WriteInt32(volume, 0, 18);
+                Marshal.WriteInt32(volume, 4, 2);
+                Marshal.WriteInt32(volume, 8, 0);
+                Marshal.WriteInt32(volume, 12, 1 << (drive - 'A'));
+                Marshal.WriteInt16(volume, 16, 0);
+                Message m = Message.Create(form.Handle, 0x0219, (IntPtr)0x8000, volume);
+                typeof(Form).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { m });
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(volume);
+            }
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> Controls(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
+        }
+    }
+}
