@@ -137,6 +137,7 @@ namespace sync
             }
             catch (FTPException)
             {
+                AbandonDataStream();
                 return list;
             }
             foreach (string line in lines)
@@ -159,6 +160,7 @@ namespace sync
             }
             catch (FTPException)
             {
+                AbandonDataStream();
             }
             DateTime date = default(DateTime);
             if (lines != null)
@@ -312,7 +314,8 @@ namespace sync
             }
         }
 
-        // A data connection whose transfer the server refused: no closing reply will come.
+        // A data connection whose transfer or listing the server refused: no closing reply will
+        // come, and the channel must not wait for it.
         private void AbandonDataStream()
         {
             try
@@ -451,6 +454,7 @@ namespace sync
             }
             catch (FTPException)
             {
+                AbandonDataStream();
                 return false;
             }
         }

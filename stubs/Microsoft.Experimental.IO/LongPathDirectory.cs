@@ -66,9 +66,15 @@ namespace Microsoft.Experimental.IO
             Directory.Move(Native(sourcePath), Native(destinationPath));
         }
 
+        /// <summary>
+        /// A relative path is taken from the current folder. On Unix a rooted path is already full
+        /// and keeps its separators, so callers can still cut their own root off it.
+        /// </summary>
         public static string GetFullName(string path)
         {
-            return path;
+            if (Path.DirectorySeparatorChar == '\\')
+                return Path.GetFullPath(path);
+            return Path.IsPathRooted(Native(path)) ? path : Path.Combine(Directory.GetCurrentDirectory(), path);
         }
     }
 }

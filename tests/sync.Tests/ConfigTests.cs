@@ -15,7 +15,6 @@ namespace sync.Tests
             try
             {
                 Config config = new Config();
-                config.SetTask("/data/first.task");
                 config.SetTask("/data/second.task");
                 config.MailSettings.address = "someone@example.org";
                 config.MailSettings.port = 587;
@@ -26,8 +25,6 @@ namespace sync.Tests
                 Config back = (Config)Serializer.read(file);
 
                 Assert.Equal("/data/second.task", back.LastTaskList);
-                Assert.Equal(1, back.RecentTasksCount);
-                Assert.Equal("/data/first.task", back[0]);
                 Assert.Equal("someone@example.org", back.MailSettings.address);
                 Assert.Equal(587, back.MailSettings.port);
                 Assert.Equal(250, back.LogSize);

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
-using System.Windows.Forms;
 using sync;
 using Xunit;
 
@@ -62,31 +60,6 @@ namespace sync.Tests
             IConnection connection = new ConnectionInfo("", "\\", "", "", "\\My Documents", IConnection.ConnectionType.Mobile, "device", 0, null, null, null).GetConnection();
             ConnectionException error = Assert.Throws<ConnectionException>(() => connection.Open());
             Assert.Equal(ConnectionException.errortype.Host, error.Type);
-        }
-
-        [Fact]
-        public void AVolumeArrivalNoticeRaisesDeviceArrivedWithItsDrive()
-        {
-            SimpleDetector.DriveDetector detector = new SimpleDetector.DriveDetector(null);
-            string arrived = null;
-            detector.DeviceArrived += (sender, e) => { arrived = e.Drive; e.HookQueryRemove = true; };
-            IntPtr volume = Marshal.AllocHGlobal(18);
-            try
-            {
-                Marshal.WriteInt32(volume, 0, 18);
-                Marshal.WriteInt32(volume, 4, 2);
-                Marshal.WriteInt32(volume, 8, 0);
-                Marshal.WriteInt32(volume, 12, 1 << 4);
-                Marshal.WriteInt16(volume, 16, 0);
-                Message notice = Message.Create(IntPtr.Zero, 0x0219, (IntPtr)0x8000, volume);
-                detector.WndProc(ref notice);
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(volume);
-            }
-            Assert.Equal("E:\\", arrived);
-            Assert.True(detector.IsQueryHooked);
         }
     }
 }

@@ -80,6 +80,33 @@ namespace sync.Tests
         }
 
         [Fact]
+        public void ACopyBackupToANewFtpFolderCopiesEveryFile()
+        {
+            using (Folders f = new Folders())
+            {
+                string root = "/sync-" + Guid.NewGuid().ToString("N");
+                string server = FtpServer.Home + root;
+                try
+                {
+                    string left = f.Dir("left");
+                    f.Write("left/a.txt", "alpha", Old);
+                    f.Write("left/docs/b.txt", "bravo", Old);
+                    Task task = f.NewTask(TaskInfo.TaskMethod.BackupCopy, left, left);
+                    task.Target = Ftp(IConnection.ConnectionType.FTP, root + "/backup", FtpServer.Password);
+
+                    Assert.False(Folders.Backup(ref task));
+                    Assert.Equal("alpha", File.ReadAllText(server + "/backup/a.txt"));
+                    Assert.Equal("bravo", File.ReadAllText(server + "/backup/docs/b.txt"));
+                }
+                finally
+                {
+                    if (Directory.Exists(server))
+                        Directory.Delete(server, true);
+                }
+            }
+        }
+
+        [Fact]
         public void AWrongPasswordIsALoginError()
         {
             IConnection connection = Ftp(IConnection.ConnectionType.FTP, "/", "not the password").GetConnection();

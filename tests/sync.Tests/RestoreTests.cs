@@ -33,7 +33,7 @@ namespace sync.Tests
             return File.ReadAllText(path) + " " + File.GetLastWriteTime(path).ToString("s");
         }
 
-        // The source as the backup left it, then damaged: one file changed, one deleted.
+        // The source as the backup will find it: a.txt and docs/b.txt, both dated Old.
         private static string Damage(Folders f, string left)
         {
             f.Write("left/a.txt", "alpha", Old);
