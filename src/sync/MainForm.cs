@@ -302,7 +302,7 @@ namespace sync
         /// <summary>
         /// Opens the task in a new page and ribbon tab and starts it: sync methods in an
         /// AnalysePanel, backups in a BackupPanel, a restore in a RestorePage. A task already open
-        /// is only brought forward.
+        /// for the same kind of run is only brought forward.
         /// </summary>
         public void StartTask(string id, bool scheduled, bool autosync, bool runall, bool restore, bool realtime)
         {
@@ -311,8 +311,12 @@ namespace sync
                 Invoke((MethodInvoker)(() => StartTask(id, scheduled, autosync, runall, restore, realtime)));
                 return;
             }
-            if (GoToTab(id))
+            RibbonTab open = _pages.Keys.FirstOrDefault(t => ((IProcessTab)t).TaskID == id && t is RestoreTab == restore);
+            if (open != null)
+            {
+                _ribbon.ActiveTab = open;
                 return;
+            }
             Task task = _taskpanel.GetTask(id);
             MyTabPage page;
             RibbonTab tab;
