@@ -44,7 +44,6 @@ namespace sync
             Controls.Add(new Label { Text = "Connection:", Location = new Point(10, 13), AutoSize = true });
             Controls.Add(_kind);
             _kind.Items.AddRange(KindNames);
-            int y = 42;
             foreach (var field in new[] { Tuple.Create<Control, string>(_host, "Host:"), Tuple.Create<Control, string>(_port, "Port:"), Tuple.Create<Control, string>(_user, "User name:"),
                 Tuple.Create<Control, string>(_password, "Password:"), Tuple.Create<Control, string>(_drive, "Drive:"), Tuple.Create<Control, string>(_folder, "Folder:") })
             {

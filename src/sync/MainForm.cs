@@ -181,7 +181,6 @@ namespace sync
                 _config.LastWindowsState = WindowState;
             try
             {
-                _configfile.Directory.Create();
                 object config = _config;
                 Serializer.write(_configfile.FullName, ref config);
             }
@@ -210,7 +209,6 @@ namespace sync
         private void OpenTaskList(string path)
         {
             FileInfo file = new FileInfo(path);
-            file.Directory.Create();
             _config.SetTask(file.FullName);
             _taskpanel.SetTasks(file);
             FillRecent();

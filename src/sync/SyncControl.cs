@@ -14,7 +14,6 @@ namespace sync
 	public class SyncControl : IListViewControl, IActionControl
 	{
 		private SyncNode _node;
-		private TreeListNode _row;
 		private Control _parent;
 		private Size _size;
 		private static ImageList _images;
@@ -50,7 +49,6 @@ namespace sync
 		public SyncControl(ref SyncNode node, ref TreeListNode row, ref Control parent)
 		{
 			_node = node;
-			_row = row;
 			_parent = parent;
 			Visible = true;
 			Size = new Size(150, 20);

@@ -10,9 +10,9 @@ using System.Drawing;
 namespace System.Windows.Forms
 {
     public enum RibbonArrowDirection { Down }
-    public enum RibbonElementSizeMode { None, Large }
+    public enum RibbonElementSizeMode { Large }
     public enum RibbonButtonStyle { Normal, DropDown }
-    public enum RibbonPanelFlowDirection { Bottom, Right }
+    public enum RibbonPanelFlowDirection { Right }
 
     public class RibbonProfesionalRendererColorTable
     {
@@ -103,11 +103,7 @@ namespace System.Windows.Forms
         protected override void Dispose(bool disposing)
         {
             if (disposing && Owner != null)
-            {
-                Ribbon owner = Owner;
-                if (owner.InvokeRequired) owner.Invoke((MethodInvoker)(() => owner.Tabs.Remove(this)));
-                else owner.Tabs.Remove(this);
-            }
+                Owner.Tabs.Remove(this);
             base.Dispose(disposing);
         }
     }

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 namespace SynapticEffect.Forms
 {
-    public enum ColumnScaleStyle { Slide, Spring }
+    public enum ColumnScaleStyle { Slide }
 
     /// <summary>A cell drawn and clicked by the program's own code.</summary>
     public interface IListViewControl

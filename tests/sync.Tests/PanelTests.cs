@@ -32,7 +32,7 @@ namespace sync.Tests
             Assert.True(ui.Join(60000), "the panel did not finish");
         }
 
-        private static IEnumerable<Control> Controls(Control parent)
+        internal static IEnumerable<Control> Controls(Control parent)
         {
             return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
         }

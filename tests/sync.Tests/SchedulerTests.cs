@@ -58,7 +58,7 @@ namespace sync.Tests
                                 driver.Stop();
                                 Thread.Sleep(500);
                                 Application.DoEvents();
-                                tabsclosed = Controls(main).OfType<Ribbon>().Single().Tabs.Count == 1;
+                                tabsclosed = PanelTests.Controls(main).OfType<Ribbon>().Single().Tabs.Count == 1;
                                 main.Close(true);
                             }
                         };
@@ -125,11 +125,6 @@ namespace sync.Tests
             {
                 Marshal.FreeHGlobal(volume);
             }
-        }
-
-        private static System.Collections.Generic.IEnumerable<Control> Controls(Control parent)
-        {
-            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
         }
     }
 }

@@ -50,7 +50,7 @@ namespace sync.Tests
                         return Press(wizard, "Cancel") || true;
                     if (browser != null)
                     {
-                        Controls(browser).OfType<TextBox>().First(box => box.Visible).Text = task[0].Hostname + "\\inner";
+                        PanelTests.Controls(browser).OfType<TextBox>().First(box => box.Visible).Text = task[0].Hostname + "\\inner";
                         return Press(browser, "OK") || true;
                     }
                     return Press(wizard, "Select") || Press(wizard, "Next");
@@ -117,15 +117,10 @@ namespace sync.Tests
             Assert.True(ui.Join(60000), "the wizard did not close");
         }
 
-        private static IEnumerable<Control> Controls(Control parent)
-        {
-            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
-        }
-
         /// <summary>Clicks the shown and enabled button with that text, if there is one.</summary>
         private static bool Press(Form form, string text)
         {
-            Button button = Controls(form).OfType<Button>().FirstOrDefault(b => b.Text == text && b.Visible && b.Enabled);
+            Button button = PanelTests.Controls(form).OfType<Button>().FirstOrDefault(b => b.Text == text && b.Visible && b.Enabled);
             button?.PerformClick();
             return button != null;
         }
