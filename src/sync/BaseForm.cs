@@ -311,6 +311,8 @@ namespace sync
 			Load += BaseForm_Load;
 			MouseClick += BaseForm_MouseClick;
 			FormClosing += Form_FormClosing;
+			// The tray icon is put away while the window system is still there.
+			FormClosed += (s, e) => TrayIcon.Dispose();
 			_runmissedschedule = false;
 			_runonshutdown = false;
 			// Lets the first TasksChange queue the startup tasks.
@@ -527,6 +529,7 @@ namespace sync
 				if (value)
 				{
 					BackColor = _bgcolour;
+					Show();
 					Width = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
 					Height = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height;
 					TopMost = true;
@@ -1201,6 +1204,10 @@ namespace sync
 			BaseForm self = this;
 			_MainForm = new MainForm(ref self);
 			_MainForm.Show();
+			// Mono on X11 draws this white form, which Windows keeps see-through, as a white box:
+			// there it is hidden while idle.
+			if (Type.GetType("Mono.Runtime") != null)
+				BeginInvoke(new Callback(Hide));
 		}
 
         private void MainForm_FormClosed(object sender, System.Windows.Forms.FormClosedEventArgs e)

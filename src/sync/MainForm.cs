@@ -87,13 +87,13 @@ namespace sync
         }
 
         /// <summary>
-        /// BaseForm wires its handlers after the constructor, so the task list and settings are
-        /// handed on from here.
+        /// BaseForm wires its handlers after the constructor, so the settings and task list are
+        /// handed on from here; the settings first, so the scheduler catches up missed runs.
         /// </summary>
         private void MainForm_Load(object sender, EventArgs e)
         {
-            OpenTaskList(_config.LastTaskList ?? GlobalMethods.GetFileString("tasks.lst"));
             ConfigChange?.Invoke(_config.MaxRunningTasks, _config.RunMissedTaskes);
+            OpenTaskList(_config.LastTaskList ?? GlobalMethods.GetFileString("tasks.lst"));
             if (_config.StartMinimized)
                 BeginInvoke((MethodInvoker)Hide);
         }
@@ -300,7 +300,7 @@ namespace sync
         /// <summary>
         /// Opens the task in a new page and ribbon tab and starts it: sync methods in an
         /// AnalysePanel, backups in a BackupPanel, a restore in a RestorePage. A task already open
-        /// for the same kind of run is only brought forward.
+        /// for the same kind of run is brought forward, and run there when its run has ended.
         /// </summary>
         public void StartTask(string id, bool scheduled, bool autosync, bool runall, bool restore, bool realtime)
         {
@@ -312,7 +312,18 @@ namespace sync
             RibbonTab open = _pages.Keys.FirstOrDefault(t => ((IProcessTab)t).TaskID == id && t is RestoreTab == restore);
             if (open != null)
             {
+                // A tab whose run has ended runs the task again in it; a running one is only shown.
                 _ribbon.ActiveTab = open;
+                IProcessPanel idle = _panels[open];
+                if (restore || idle.Running || _realtime.Contains(id))
+                    return;
+                if (realtime)
+                {
+                    _realtime.Add(id);
+                    idle.ReAnalyse(true);
+                }
+                else
+                    idle.Analyse(autosync);
                 return;
             }
             Task task = _taskpanel.GetTask(id);
@@ -414,6 +425,11 @@ namespace sync
             _tabs.RemoveTabAt(_tabs.TabPages.IndexOf(page));
             _ribbon.ActiveTab = _hometab;
             Finished(id);
+            if (id == _runallcurrent)
+            {
+                _runallcurrent = null;
+                RunNext();
+            }
         }
 
         private void Started(string id)

@@ -30,49 +30,24 @@ namespace sync.Tests
                 System.Net.Sockets.TcpListener smtp = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
                 smtp.Start();
                 System.Threading.Tasks.Task<string> mail = System.Threading.Tasks.Task.Run(() => Receive(smtp));
-                string appdata = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", f.Dir("appdata"));
                 bool tabsclosed = false;
-                try
+                Config settings = new Config();
+                settings.MailSettings.address = "sync@example.org";
+                settings.MailSettings.server = "127.0.0.1";
+                settings.MailSettings.port = ((System.Net.IPEndPoint)smtp.LocalEndpoint).Port;
+                RunProgram(f, new TaskList { info }, settings, (scheduler, main, step) =>
                 {
-                    object list = new TaskList { info };
-                    Serializer.write(GlobalMethods.GetFileString("tasks.lst"), ref list);
-                    Config settings = new Config();
-                    settings.MailSettings.address = "sync@example.org";
-                    settings.MailSettings.server = "127.0.0.1";
-                    settings.MailSettings.port = ((System.Net.IPEndPoint)smtp.LocalEndpoint).Port;
-                    object config = settings;
-                    Serializer.write(GlobalMethods.GetFileString("config.cfg"), ref config);
-                    Thread ui = new Thread(() =>
+                    if (step == 0)
+                        VolumeArrives(scheduler, 'E');
+                    else if (mail.IsCompleted || step > 60)
                     {
-                        BaseForm scheduler = new BaseForm();
-                        System.Windows.Forms.Timer driver = new System.Windows.Forms.Timer { Interval = 500 };
-                        int step = 0;
-                        driver.Tick += (s, e) =>
-                        {
-                            MainForm main = Application.OpenForms.OfType<MainForm>().Single();
-                            if (step++ == 0)
-                                VolumeArrives(scheduler, 'E');
-                            else if (mail.IsCompleted || step > 60)
-                            {
-                                driver.Stop();
-                                Thread.Sleep(500);
-                                Application.DoEvents();
-                                tabsclosed = PanelTests.Controls(main).OfType<Ribbon>().Single().Tabs.Count == 1;
-                                main.Close(true);
-                            }
-                        };
-                        scheduler.Load += (s, e) => driver.Start();
-                        Application.Run(scheduler);
-                    });
-                    ui.SetApartmentState(ApartmentState.STA);
-                    ui.Start();
-                    Assert.True(ui.Join(60000), "the program did not end");
-                }
-                finally
-                {
-                    Environment.SetEnvironmentVariable("XDG_DATA_HOME", appdata);
-                }
+                        Thread.Sleep(500);
+                        Application.DoEvents();
+                        tabsclosed = PanelTests.Controls(main).OfType<Ribbon>().Single().Tabs.Count == 1;
+                        return true;
+                    }
+                    return false;
+                });
 
                 Assert.Equal("alpha", File.ReadAllText(Path.Combine(right, "a.txt")));
                 Assert.True(tabsclosed, "the scheduled tab stayed open");
@@ -80,6 +55,98 @@ namespace sync.Tests
                 Assert.Contains("To: owner@example.org", mail.Result);
                 Assert.Contains("finished (Complete)", mail.Result);
                 smtp.Stop();
+            }
+        }
+
+        [Fact]
+        public void RunAllRunsATaskWhoseTabIsOpenAfterItsRun()
+        {
+            using (Folders f = new Folders())
+            {
+                string left = f.Dir("left"), right = f.Dir("right");
+                f.Write("left/a.txt", "alpha");
+                f.Write("other/b.txt", "beta");
+                TaskInfo first = f.NewTask(TaskInfo.TaskMethod.OnewayUpdate, left, right).Info;
+                TaskInfo second = f.NewTask(TaskInfo.TaskMethod.OnewayUpdate, f.Dir("other"), f.Dir("otherright")).Info;
+                first.ScheduleInfo = second.ScheduleInfo = new TaskScheduleInfo(TaskScheduleInfo.ScheduleFrequency.Manual, false, false, false, false);
+                RibbonTab open = null;
+                RunProgram(f, new TaskList { first, second }, new Config(), (scheduler, main, step) =>
+                {
+                    Ribbon ribbon = PanelTests.Controls(main).OfType<Ribbon>().Single();
+                    if (step == 0)
+                        main.StartTask(first.TaskID, false, true, false, false, false);
+                    else if (open == null && ribbon.Tabs.Count == 2 && ribbon.Tabs[1].Text.EndsWith("(Complete)"))
+                    {
+                        open = ribbon.Tabs[1];
+                        f.Write("left/c.txt", "gamma");
+                        RibbonButton runall = ribbon.Tabs[0].Panels.SelectMany(p => p.Items).Single(b => b.Text == "Run All");
+                        typeof(RibbonButton).GetMethod("PerformClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(runall, null);
+                    }
+                    return File.Exists(Path.Combine(f.Root, "otherright", "b.txt")) || step > 60;
+                });
+
+                Assert.NotNull(open);
+                Assert.Equal("gamma", File.ReadAllText(Path.Combine(right, "c.txt")));
+                Assert.Equal("beta", File.ReadAllText(Path.Combine(f.Root, "otherright", "b.txt")));
+            }
+        }
+
+        [Fact]
+        public void AOnceAtTaskWhoseTimePassedWhileClosedRunsAtStartWhenMissedRunsAreOn()
+        {
+            using (Folders f = new Folders())
+            {
+                string left = f.Dir("left"), right = f.Dir("right");
+                f.Write("left/a.txt", "alpha");
+                TaskInfo info = f.NewTask(TaskInfo.TaskMethod.OnewayUpdate, left, right).Info;
+                info.ScheduleInfo = new TaskScheduleInfo(TaskScheduleInfo.ScheduleFrequency.OnTime, false, false, false, false);
+                info.ScheduleInfo.StartDateTime = DateTime.Now.AddMinutes(-5);
+                Config settings = new Config { RunMissedTaskes = true };
+                RunProgram(f, new TaskList { info }, settings, (scheduler, main, step) => File.Exists(Path.Combine(right, "a.txt")) || step > 30);
+
+                Assert.True(File.Exists(Path.Combine(right, "a.txt")), "the missed run did not happen");
+            }
+        }
+
+        /// <summary>
+        /// Starts the program, BaseForm, with the settings and task list written to a test
+        /// application data folder. Every half second drive is handed the step's number, until it
+        /// says the test is done; the program is then ended as Exit ends it.
+        /// </summary>
+        private static void RunProgram(Folders f, TaskList tasks, Config settings, Func<BaseForm, MainForm, int, bool> drive)
+        {
+            string appdata = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", f.Dir("appdata"));
+            try
+            {
+                object list = tasks;
+                Serializer.write(GlobalMethods.GetFileString("tasks.lst"), ref list);
+                object config = settings;
+                Serializer.write(GlobalMethods.GetFileString("config.cfg"), ref config);
+                Thread ui = new Thread(() =>
+                {
+                    BaseForm scheduler = new BaseForm();
+                    System.Windows.Forms.Timer driver = new System.Windows.Forms.Timer { Interval = 500 };
+                    int step = 0;
+                    driver.Tick += (s, e) =>
+                    {
+                        MainForm main = Application.OpenForms.OfType<MainForm>().Single();
+                        if (drive(scheduler, main, step++))
+                        {
+                            driver.Stop();
+                            main.Close(true);
+                        }
+                    };
+                    scheduler.Load += (s, e) => driver.Start();
+                    Application.Run(scheduler);
+                });
+                ui.SetApartmentState(ApartmentState.STA);
+                ui.Start();
+                Assert.True(ui.Join(60000), "the program did not end");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", appdata);
             }
         }
 
