@@ -27,6 +27,21 @@ namespace sync
             get { return _index; }
         }
 
+        public string Name
+        {
+            get { return _name; }
+        }
+
+        public IEnumerable<BackupState> Folders
+        {
+            get { return _folders.Values; }
+        }
+
+        public IEnumerable<BackupState> Files
+        {
+            get { return _files.Values; }
+        }
+
         /// <summary>
         /// Null when there is no folder of that name.
         /// </summary>

@@ -1124,6 +1124,8 @@ namespace sync
 				}
 			}
 
+			// The restored file gets the date its copy in the archive holds.
+			destination.SetTime(ConvertPath(file.rightfullname, destination.DirectorySeperator), previous.FileDateTime.Subtract(destination.TimeDiff()));
 			// Update the target state in the tree
 			file.rightexists = true;
 			file.set_rightsize(false, previous.Size);

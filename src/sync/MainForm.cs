@@ -332,6 +332,8 @@ namespace sync
             IProcessPanel panel;
             if (restore)
             {
+                // The restore works on a copy: a target changed for it leaves the task as it is.
+                task.Info = (TaskInfo)task.Info.Clone();
                 RestorePage restorepage = new RestorePage();
                 RestorePanel restorepanel = restorepage.AnalysePanel1;
                 restorepanel.SetTask(ref task);

@@ -6,8 +6,9 @@ namespace sync
 
 	/// <summary>
 	/// Like BackupAnalyse, for a restore: the backup is the left side, rebuilt from the task's tree
-	/// (its right side is what the backup holds; for an incremental backup only what the chosen
-	/// backup's state lists), and the sources are walked as the right side. With several sources
+	/// (its right side is what the backup holds) or, for an incremental backup, from the chosen
+	/// backup's state, each file as the archive its index names holds it; the sources are walked
+	/// as the right side. With several sources
 	/// each one is a root child named "(i) FolderName". What the backup holds and the source lacks
 	/// or has otherwise is restored, in the direction the restorer of the task's method acts on
 	/// (MoveLeft and DeleteLeft for incremental backups, MoveRight and DeleteRight for the
@@ -50,7 +51,7 @@ namespace sync
 			SyncNode tree;
 			if (_task.SourceCount == 1)
 			{
-				tree = AnalyseSource(0, backup, _state);
+				tree = AnalyseSource(0, backup, _state, "");
 				if (tree == null)
 					return false;
 			}
@@ -61,7 +62,7 @@ namespace sync
 				{
 					string subfolder = "(" + i.ToString() + ") " + _task[i].FolderName;
 					SyncNode previous = backup == null ? null : (SyncNode)backup.childfolders[subfolder];
-					SyncNode folder = AnalyseSource(i, previous, _state == null ? null : _state.GetFolder(subfolder));
+					SyncNode folder = AnalyseSource(i, previous, _state == null ? null : _state.GetFolder(subfolder), subfolder);
 					if (folder == null)
 						return false;
 					folder.displayname = subfolder;
@@ -70,18 +71,21 @@ namespace sync
 				if (!_cancel)
 					SetDefault(tree);
 			}
+			CloseArchives();
 			if (!_cancel)
 				_task.Tree = tree;
 			return true;
 		}
 
-		private SyncNode AnalyseSource(int index, SyncNode backup, BackupState state)
+		private SyncNode AnalyseSource(int index, SyncNode backup, BackupState state, string subroot)
 		{
-			FileNode left = backup == null ? new FileNode() : new FileNode(ref backup);
-			if (backup != null && backup.rightexists)
-				AddBackedUp(backup, left, state);
+			FileNode left = backup == null || _state != null ? new FileNode() : new FileNode(ref backup);
+			if (_state == null && backup != null && backup.rightexists)
+				AddBackedUp(backup, left);
 			try
 			{
+				if (state != null)
+					AddFromArchives(state, left, subroot, "/");
 				IConnection connection = _task[index].GetConnection();
 				ConnectionInfo info = _task[index];
 				List<string> include = info.Include;
@@ -105,6 +109,7 @@ namespace sync
 			if (_error)
 			{
 				_rightwalker = null;
+				CloseArchives();
 				return null;
 			}
 			FileNode right = _rightwalker.Root;
@@ -117,33 +122,88 @@ namespace sync
 		}
 
 		/// <summary>
-		/// Adds to folder what the backup holds beneath node, depth first; with a state, only what
-		/// the state lists.
+		/// Adds to folder what the backup holds beneath node, depth first.
 		/// </summary>
-		private void AddBackedUp(SyncNode node, FileNode folder, BackupState state)
+		private void AddBackedUp(SyncNode node, FileNode folder)
 		{
 			long size = 0;
 			foreach (ISyncNode item in node.childfolders)
 			{
 				SyncNode child = (SyncNode)item;
-				BackupState childstate = state == null ? null : state.GetFolder(child.leftfilename);
-				if (child.rightexists && (state == null || childstate != null))
+				if (child.rightexists)
 				{
 					FileNode childfolder = folder.AddChild(ref child);
-					AddBackedUp(child, childfolder, childstate);
+					AddBackedUp(child, childfolder);
 					size += childfolder.filesize;
 				}
 			}
 			foreach (ISyncNode item in node.childfiles)
 			{
 				SyncNode child = (SyncNode)item;
-				if (child.rightexists && (state == null || state.GetFile(child.leftfilename) != null))
+				if (child.rightexists)
 				{
 					folder.AddChild(ref child);
 					size += child.get_rightfilesize(false);
 				}
 			}
 			folder.filesize = size;
+		}
+
+		/// <summary>
+		/// Adds to folder what the chosen incremental backup holds beneath path, depth first: every
+		/// folder and file its state lists, each file with the size and date of its copy in the
+		/// archive of the index the state gives it (the archive is rooted at the source's
+		/// subfolder, as IncrementalRestore reads it). A folder takes the newest date beneath it, as
+		/// FileWalker gives it.
+		/// </summary>
+		private void AddFromArchives(BackupState state, FileNode folder, string subroot, string path)
+		{
+			long size = 0;
+			foreach (BackupState child in state.Folders)
+			{
+				IConnection archive = Archive(child.Index, subroot);
+				FileInformation info = new FileInformation(path + child.Name, FileInformation.DirectoryEntryTypes.Directory, 0, new DateTime(), true, System.IO.FileAttributes.Directory, ref archive);
+				FileNode childfolder = folder.AddChild(ref info);
+				AddFromArchives(child, childfolder, subroot, path + child.Name + "/");
+				size += childfolder.filesize;
+				if (childfolder.filedate > folder.filedate)
+					folder.filedate = childfolder.filedate;
+			}
+			foreach (BackupState child in state.Files)
+			{
+				FileInformation info = Archive(child.Index, subroot).FileDetail(path + child.Name);
+				if (info.Exists)
+				{
+					folder.AddChild(ref info);
+					size += info.Size;
+					if (info.FileDateTime > folder.filedate)
+						folder.filedate = info.FileDateTime;
+				}
+			}
+			folder.Sort(_task.CaseSensitive);
+			folder.filesize = size;
+		}
+
+		/// <summary>The archive of the backup with that index, opened once for the analysis.</summary>
+		private IConnection Archive(int index, string subroot)
+		{
+			ZipConnection archive;
+			if (!_archives.TryGetValue(index, out archive))
+			{
+				ConnectionInfo target = _task.Target;
+				archive = new ZipConnection(((PreviousBackupInfo)_task.Info.Tag).GetBackupItem(index).filename, "/", target.Username, target.Password, target.Root);
+				archive.Open();
+				_archives[index] = archive;
+			}
+			archive.Root = archive.DirectorySeperator + subroot;
+			return archive;
+		}
+
+		private void CloseArchives()
+		{
+			foreach (ZipConnection archive in _archives.Values)
+				archive.Close();
+			_archives.Clear();
 		}
 
 		private bool Incremental
@@ -202,6 +262,7 @@ namespace sync
 
 		private Task _task;
 		private BackupState _state;
+		private readonly Dictionary<int, ZipConnection> _archives = new Dictionary<int, ZipConnection>();
 		private bool _cancel;
 		private bool _error;
 		private bool _lostconnection;

@@ -199,7 +199,10 @@ namespace sync {
                 string entry = (Root + targetFile).TrimStart(Conversions.ToChar(DirectorySeperator));
                 // The archive reads the source when it is written out (Close); the update events
                 // are raised around that read.
-                archive.Add(new EntrySource(sourceStream, entry, this), entry);
+                // The entry keeps the file's date, as the engines record it in the task's tree.
+                ZipEntry zipentry = archive.EntryFactory.MakeFileEntry(entry, false);
+                zipentry.DateTime = sourceFile.FileDateTime;
+                archive.Add(new EntrySource(sourceStream, entry, this), zipentry);
             } catch (Exception ex) {
                 return false;
             }

@@ -137,5 +137,31 @@ namespace sync.Tests
                 Assert.Equal("alpha two", File.ReadAllText(Path.Combine(left, "a.txt")));
             }
         }
+
+        [Fact]
+        public void AnIncrementalRestoreOfTheOlderBackupBringsBackAFileDeletedBeforeTheNewer()
+        {
+            using (Folders f = new Folders())
+            {
+                string left = Damage(f, f.Dir("left")), folder = f.Dir("backups");
+                Task task = f.NewTask(TaskInfo.TaskMethod.BackupIncremental, left, left);
+                task.Target = new ConnectionInfo(folder, "\\", "", "", "", IConnection.ConnectionType.Local, folder, 0, null, null, null);
+                Backup(ref task);
+                Thread.Sleep(1100);
+                f.Write("left/a.txt", "alpha two", New);
+                Directory.Delete(Path.Combine(left, "docs"), true);
+                Backup(ref task);
+                File.Delete(Path.Combine(left, "a.txt"));
+
+                PreviousBackupInfo backups = (PreviousBackupInfo)task.Info.Tag;
+                BackupState older = new ZipConnection(backups.GetBackupItem(0).filename, "/").GetBackupState();
+                Analyse(ref task, older);
+                Assert.Equal(Old, ((SyncNode)task.Tree.childfiles["a.txt"]).leftdate);
+                Assert.False(new IncrementalRestore(ref task, ref older, ref backups).Sync(false));
+
+                Assert.Equal("alpha " + Old.ToString("s"), Read(left, "a.txt"));
+                Assert.Equal("bravo " + Old.ToString("s"), Read(left, "docs/b.txt"));
+            }
+        }
     }
 }
