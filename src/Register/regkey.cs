@@ -10,7 +10,7 @@ namespace Register
     /// </summary>
     public sealed class regkey
     {
-        private const string subkey = "Software\\Talvolix";
+        private const string subkey = "Software\\sync";
         private const string valuename = "LicenseKey";
 
         private static string keyfile()

@@ -19,7 +19,8 @@ namespace sync
             ShowInTaskbar = false;
             ClientSize = new Size(320, 130);
             Icon = My.Resources.Resources.logo;
-            Register.main.versiontype edition = (Register.main.versiontype)My.MySettingsProperty.Settings.version;
+            // By value, as the upgrade screen names them: 0 is both Free and Lite, 5 both Backup and Commercial.
+            string edition = new[] { "Free", "Trial", "Standard", "Professional", "Real-time", "Backup" }[My.MySettingsProperty.Settings.version];
             Controls.Add(new PictureBox { Image = My.Resources.Resources.logo.ToBitmap(), Location = new Point(12, 12), Size = new Size(32, 32) });
             Controls.Add(new Label
             {

@@ -24,6 +24,8 @@ namespace sync
         private readonly NumericUpDown _port = new NumericUpDown { Maximum = 65535, Width = 80 };
         private readonly TextBox _user = new TextBox { Width = 160 };
         private readonly TextBox _password = new TextBox { Width = 160, PasswordChar = '*' };
+        /// <summary>The connection's Extra: an SFTP key file or a share's domain.</summary>
+        private readonly TextBox _extra = new TextBox { Width = 260 };
         private readonly TextBox _folder = new TextBox { Width = 260 };
         private readonly ComboBox _drive = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 260 };
         private readonly ExplorerTree.ExplorerTreeView _tree = new ExplorerTree.ExplorerTreeView();
@@ -45,7 +47,7 @@ namespace sync
             Controls.Add(_kind);
             _kind.Items.AddRange(KindNames);
             foreach (var field in new[] { Tuple.Create<Control, string>(_host, "Host:"), Tuple.Create<Control, string>(_port, "Port:"), Tuple.Create<Control, string>(_user, "User name:"),
-                Tuple.Create<Control, string>(_password, "Password:"), Tuple.Create<Control, string>(_drive, "Drive:"), Tuple.Create<Control, string>(_folder, "Folder:") })
+                Tuple.Create<Control, string>(_password, "Password:"), Tuple.Create<Control, string>(_extra, ""), Tuple.Create<Control, string>(_drive, "Drive:"), Tuple.Create<Control, string>(_folder, "Folder:") })
             {
                 var label = new Label { Text = field.Item2, AutoSize = true };
                 _labels[field.Item1] = label;
@@ -70,6 +72,9 @@ namespace sync
 
         private Kind Selected { get { return (Kind)_kind.SelectedIndex; } }
 
+        /// <summary>The key file or domain box, or null when it is empty.</summary>
+        private string Extra { get { return _extra.Text.Trim() == "" ? null : _extra.Text.Trim(); } }
+
         /// <summary>Shows the fields that the chosen kind needs, one under another.</summary>
         private void ShowFields()
         {
@@ -81,10 +86,12 @@ namespace sync
                 { _port, remote },
                 { _user, remote || kind == Kind.Network },
                 { _password, remote || kind == Kind.Network || kind == Kind.Zip },
+                { _extra, kind == Kind.SFTP || kind == Kind.Network },
                 { _drive, kind == Kind.Removable },
                 { _folder, kind != Kind.Network && kind != Kind.Zip && (kind != Kind.Local || !_multi) },
             };
             _labels[_host].Text = kind == Kind.Network ? "Share:" : kind == Kind.Zip ? "Zip file:" : "Host:";
+            _labels[_extra].Text = kind == Kind.Network ? "Domain:" : "Key file:";
             int y = 42;
             foreach (var field in visible)
             {
@@ -105,8 +112,10 @@ namespace sync
         private void ListDrives()
         {
             _drive.Items.Clear();
+            var usb = new USBConnection("");
+            // Mono on Unix calls no drive removable: there a mounted volume with a serial counts.
             foreach (DriveInfo drive in DriveInfo.GetDrives())
-                if (drive.DriveType == DriveType.Removable && drive.IsReady)
+                if (drive.IsReady && (drive.DriveType == DriveType.Removable || Path.DirectorySeparatorChar == '/' && usb.GetVolumeSerial(drive.RootDirectory.FullName) != "0"))
                     _drive.Items.Add(drive.RootDirectory.FullName);
             if (_drive.Items.Count > 0) _drive.SelectedIndex = 0;
         }
@@ -178,7 +187,7 @@ namespace sync
                     break;
                 case Kind.Network:
                     if (host == "") missing = "Please enter the share.";
-                    else Connections.Add(new ConnectionInfo(host.TrimEnd('\\'), "\\", _user.Text, _password.Text, "", IConnection.ConnectionType.Network, host, 0, null, null, null));
+                    else Connections.Add(new ConnectionInfo(host.TrimEnd('\\'), "\\", _user.Text, _password.Text, "", IConnection.ConnectionType.Network, host, 0, Extra, null, null));
                     break;
                 case Kind.FTP:
                 case Kind.SFTP:
@@ -188,7 +197,7 @@ namespace sync
                     else
                     {
                         var type = kind == Kind.FTP ? IConnection.ConnectionType.FTP : kind == Kind.SFTP ? IConnection.ConnectionType.SFTP : IConnection.ConnectionType.Server;
-                        Connections.Add(new ConnectionInfo(host, "/", _user.Text, _password.Text, folder, type, host, (int)_port.Value, null, null, null));
+                        Connections.Add(new ConnectionInfo(host, "/", _user.Text, _password.Text, folder, type, host, (int)_port.Value, kind == Kind.SFTP ? Extra : null, null, null));
                     }
                     break;
                 case Kind.Removable:

@@ -299,6 +299,8 @@ namespace sync
 						ListViewItem item = this.TaskList.Items[index];
 						this.RefreshTaskItem(ref item, newTask.Info);
 						if (this.TaskList.Items[index] != item) this.TaskList.Items[index] = item;
+						// The info boxes show the edited task, as re-setting the row does on Windows.
+						this.TaskList_ItemSelectionChanged(this.TaskList, null);
 						UpdateScheduler();
 					}
 				}
@@ -366,6 +368,8 @@ namespace sync
 					// selection and SelectedIndices[0] would no longer name the same row.
 					this._tasks.RemoveAt(this.TaskList.SelectedIndices[0]);
 					this.TaskList.Items.RemoveAt(this.TaskList.SelectedIndices[0]);
+					// Mono raises no selection change for a removed row: the info boxes are cleared here.
+					this.TaskList_ItemSelectionChanged(this.TaskList, null);
 					UpdateScheduler();
 				}
 			}

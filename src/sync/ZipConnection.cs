@@ -397,7 +397,8 @@ namespace sync {
             if (!FileExists(AdjustDir(dirpath).TrimEnd(Conversions.ToChar(DirectorySeperator)) + DirectorySeperator))
                 return true;
             try {
-                // The folder's own entry; what was in it is deleted entry by entry before
+                // The folder's own entry; what was in it is deleted entry by entry before this,
+                // since the engines remove a folder's files and subfolders first.
                 archive.Delete(archive.GetEntry(targetDir));
             } catch (Exception ex) {
                 return false;

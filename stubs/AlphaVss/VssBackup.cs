@@ -8,11 +8,8 @@ namespace AlphaVss
 {
     public class VssBackup : IDisposable
     {
-        private string _volume;
-
         public void Setup(string volume)
         {
-            _volume = volume;
         }
 
         public Stream GetStream(string path)
@@ -22,7 +19,6 @@ namespace AlphaVss
 
         public void Dispose()
         {
-            _volume = null;
         }
     }
 }

@@ -20,7 +20,7 @@ namespace sync.Tests
             using (Folders folders = new Folders())
             {
                 string listfile = SavedList(folders, out TaskInfo task);
-                EditWith(listfile, (wizard, step, messages) =>
+                string shown = EditWith(listfile, (wizard, step, messages) =>
                 {
                     if (step == 0)
                         wizard.Controls.Find("NameBox", true)[0].Text = "Renamed";
@@ -33,6 +33,7 @@ namespace sync.Tests
                 Assert.Equal(new List<string> { "\\skip\\" }, saved[0].Exclude);
                 Assert.Equal(task.Target.Hostname, saved.Target.Hostname);
                 Assert.Equal(task.TaskFile, saved.TaskFile);
+                Assert.Contains("Task Name: Renamed", shown);
             }
         }
 
@@ -75,11 +76,13 @@ namespace sync.Tests
 
         /// <summary>
         /// Shows a TaskPanel on the list and runs its Edit while timers call step with the open
-        /// wizard until it returns false; message boxes are closed and their titles kept.
+        /// wizard until it returns false; message boxes are closed and their titles kept. Gives
+        /// what the Task Info box shows after the edit.
         /// </summary>
-        private static void EditWith(string listfile, Func<Form, int, List<string>, bool> step, List<string> messages = null)
+        private static string EditWith(string listfile, Func<Form, int, List<string>, bool> step, List<string> messages = null)
         {
             messages = messages ?? new List<string>();
+            string shown = null;
             Thread ui = new Thread(() =>
             {
                 TaskPanel panel = new TaskPanel { Dock = DockStyle.Fill };
@@ -108,6 +111,7 @@ namespace sync.Tests
                     driver.Start();
                 }
                 panel.EditTask();
+                shown = panel.Controls.Find("TaskInfoBox", true)[0].Text;
                 foreach (System.Windows.Forms.Timer driver in drivers)
                     driver.Stop();
                 form.Close();
@@ -115,6 +119,7 @@ namespace sync.Tests
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
             Assert.True(ui.Join(60000), "the wizard did not close");
+            return shown;
         }
 
         /// <summary>Clicks the shown and enabled button with that text, if there is one.</summary>
