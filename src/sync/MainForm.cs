@@ -315,15 +315,8 @@ namespace sync
                 // A tab whose run has ended runs the task again in it; a running one is only shown.
                 _ribbon.ActiveTab = open;
                 IProcessPanel idle = _panels[open];
-                if (restore || idle.Running || _realtime.Contains(id))
-                    return;
-                if (realtime)
-                {
-                    _realtime.Add(id);
-                    idle.ReAnalyse(true);
-                }
-                else
-                    idle.Analyse(autosync);
+                if (!restore && !idle.Running && !_realtime.Contains(id))
+                    Begin(idle, id, autosync, realtime);
                 return;
             }
             Task task = _taskpanel.GetTask(id);
@@ -368,12 +361,19 @@ namespace sync
             _tabs.AddTab(page);
             _ribbon.Tabs.Add(tab);
             _ribbon.ActiveTab = tab;
+            if (!restore)
+                Begin(panel, id, autosync, realtime);
+        }
+
+        /// <summary>Analyses the task in its panel; a real-time one is analysed again after every run.</summary>
+        private void Begin(IProcessPanel panel, string id, bool autosync, bool realtime)
+        {
             if (realtime)
             {
                 _realtime.Add(id);
                 panel.ReAnalyse(true);
             }
-            else if (!restore)
+            else
                 panel.Analyse(autosync);
         }
 
