@@ -973,7 +973,8 @@ namespace sync
 			{
 				_taskqueue.Remove(id);
 			}
-			if (_tasks[id].ScheduleInfo.RealTime)
+			// A task removed from the list while it ran is no longer scheduled.
+			if (_tasks.Exists(task => task.TaskID == id) && _tasks[id].ScheduleInfo.RealTime)
 			{
 				_tasks[id].RealTimeCancelled = true;
 			}

@@ -38,6 +38,8 @@ namespace sync
         private readonly TaskPanel _taskpanel = new TaskPanel { Dock = DockStyle.Fill };
         private readonly Dictionary<RibbonTab, MyTabPage> _pages = new Dictionary<RibbonTab, MyTabPage>();
         private readonly Dictionary<RibbonTab, IProcessPanel> _panels = new Dictionary<RibbonTab, IProcessPanel>();
+        /// <summary>The task that each sync or backup tab runs; it takes the task's settings as the list holds them.</summary>
+        private readonly Dictionary<RibbonTab, Task> _tasks = new Dictionary<RibbonTab, Task>();
         /// <summary>Tasks whose start was reported and whose finish was not yet.</summary>
         private readonly HashSet<string> _running = new HashSet<string>();
         /// <summary>Real-time tasks, analysed again after every run until they are stopped.</summary>
@@ -219,6 +221,7 @@ namespace sync
         private void TaskPanelTasksChange(ref TaskList tasks)
         {
             _taskpanel.SaveTaskList();
+            FollowList();
             TasksChange?.Invoke(ref tasks);
         }
 
@@ -347,6 +350,7 @@ namespace sync
                 AnalyseTab analysetab = new AnalyseTab(ref panel, CloseTab, scheduled && !realtime, runall);
                 analysetab.InitializeComponent();
                 tab = analysetab;
+                _tasks[tab] = task;
             }
             IProcessTab process = (IProcessTab)tab;
             process.AnalysisStarted += taskid => { Started(taskid); _mini.AnalysisStart(taskid); };
@@ -421,6 +425,7 @@ namespace sync
             MyTabPage page = _pages[tab];
             _pages.Remove(tab);
             _panels.Remove(tab);
+            _tasks.Remove(tab);
             _realtime.Remove(id);
             _mini.RemoveItem(id);
             tab.Dispose();
@@ -454,9 +459,13 @@ namespace sync
         {
             if (!_running.Remove(id))
                 return;
+            // After the events of the run's end, as a tab may not be closed from its own.
+            if (!_exit)
+                BeginInvoke((MethodInvoker)FollowList);
             _taskpanel.RefreshItems();
             _taskpanel.SaveTaskList();
-            TaskInfo info = _taskpanel.GetTask(id).Info;
+            // A task removed from the list while it ran sends no notices.
+            TaskInfo info = Listed(id) ?? new TaskInfo();
             string result = error ? "ended with an error" : "finished (" + info.State + ")";
             if (info.EnableEndNotification || (error && info.EnableErrorNotification))
                 Notify(info, "Task " + info.Name + " " + result, "The task " + info.Name + " " + result + " at " + DateTime.Now + ".");
@@ -520,7 +529,30 @@ namespace sync
 
         public string GetTaskName(string id)
         {
-            return _taskpanel.GetTaskName(id);
+            // A task removed from the list while its tab runs keeps the name its panel shows.
+            return Listed(id)?.Name ?? _panels.Values.First(p => p.TaskID == id).TaskName;
+        }
+
+        /// <summary>The task's entry in the list, or null when the list no longer holds it.</summary>
+        private TaskInfo Listed(string id)
+        {
+            return Enumerable.Range(0, _taskpanel.TaskCount()).Any(i => _taskpanel.GetTaskID(i) == id) ? _taskpanel.GetTask(id).Info : null;
+        }
+
+        /// <summary>
+        /// Open tabs follow the list: an idle sync or backup tab takes its task as saved, and the
+        /// tab of a task the list no longer holds is stopped and closed.
+        /// </summary>
+        private void FollowList()
+        {
+            foreach (RibbonTab tab in _pages.Keys.ToList())
+            {
+                TaskInfo listed = Listed(((IProcessTab)tab).TaskID);
+                if (listed == null)
+                    ((IProcessTab)tab).Kill();
+                else if (_tasks.ContainsKey(tab) && !_panels[tab].Running)
+                    _tasks[tab].Info = listed;
+            }
         }
         #endregion
 

@@ -108,6 +108,64 @@ namespace sync.Tests
             }
         }
 
+        [Fact]
+        public void AnOpenTabRunsTheTaskAsEditedAndClosesWhenTheTaskIsDeleted()
+        {
+            using (Folders f = new Folders())
+            {
+                string left = f.Dir("left"), right = f.Dir("right");
+                f.Write("left/a.txt", "alpha");
+                TaskInfo info = f.NewTask(TaskInfo.TaskMethod.OnewayMirror, left, right).Info;
+                info.ScheduleInfo = new TaskScheduleInfo(TaskScheduleInfo.ScheduleFrequency.Manual, false, false, false, false);
+                int tabs = 0;
+                RunProgram(f, new TaskList { info }, new Config(), (scheduler, main, step) =>
+                {
+                    Ribbon ribbon = PanelTests.Controls(main).OfType<Ribbon>().Single();
+                    TaskPanel list = (TaskPanel)typeof(MainForm).GetField("_taskpanel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+                    if (step == 0)
+                        main.StartTask(info.TaskID, false, true, false, false, false);
+                    else if (!File.Exists(Path.Combine(left, "b.txt")) && ribbon.Tabs.Count == 2 && ribbon.Tabs[1].Text.EndsWith("(Complete)"))
+                    {
+                        f.Write("right/extra.txt", "kept");
+                        f.Write("left/b.txt", "beta");
+                        Answer(() => Application.OpenForms.OfType<Wizard>().FirstOrDefault(), wizard =>
+                        {
+                            foreach (RadioButton method in wizard.Controls.Find("RadioOWUpdate", true))
+                                method.Checked = true;
+                            return WizardTests.Press(wizard, "Next") || WizardTests.Press(wizard, "Finish");
+                        }, list.EditTask);
+                        main.StartTask(info.TaskID, false, true, false, false, false);
+                    }
+                    else if (File.Exists(Path.Combine(right, "b.txt")) && tabs == 0 && !ribbon.Tabs[1].Text.Contains("Analys"))
+                    {
+                        Answer(() => Application.OpenForms.Cast<Form>().FirstOrDefault(box => box.Text == "Confirm Removal"), box => WizardTests.Press(box, "Yes"), list.RemoveTask);
+                        Application.DoEvents();
+                        tabs = ribbon.Tabs.Count;
+                    }
+                    return tabs > 0 || step > 60;
+                });
+
+                Assert.Equal("beta", File.ReadAllText(Path.Combine(right, "b.txt")));
+                Assert.True(File.Exists(Path.Combine(right, "extra.txt")), "the run followed the old method");
+                Assert.Equal(1, tabs);
+            }
+        }
+
+        /// <summary>Calls open while a timer serves the dialog it shows, until serve is done with it.</summary>
+        private static void Answer(Func<Form> dialog, Func<Form, bool> serve, Action open)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
+            timer.Tick += (s, e) =>
+            {
+                Form shown = dialog();
+                if (shown != null && !serve(shown))
+                    timer.Stop();
+            };
+            timer.Start();
+            open();
+            timer.Stop();
+        }
+
         /// <summary>
         /// Starts the program, BaseForm, with the settings and task list written to a test
         /// application data folder. Every half second drive is handed the step's number, until it

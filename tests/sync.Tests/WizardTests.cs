@@ -123,9 +123,9 @@ namespace sync.Tests
         }
 
         /// <summary>Clicks the shown and enabled button with that text, if there is one.</summary>
-        private static bool Press(Form form, string text)
+        internal static bool Press(Form form, string text)
         {
-            Button button = PanelTests.Controls(form).OfType<Button>().FirstOrDefault(b => b.Text == text && b.Visible && b.Enabled);
+            Button button = PanelTests.Controls(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == text && b.Visible && b.Enabled);
             button?.PerformClick();
             return button != null;
         }
