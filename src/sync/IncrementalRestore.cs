@@ -143,6 +143,7 @@ namespace sync
 		/// </summary>
 		public bool Sync(bool save = true)
 		{
+			RestoreAnalyse.ForIncrementalRestore(_task.Tree);
 			if (_task.SourceCount == 1)
 			{
 				return SyncSingle(save);

@@ -10,9 +10,9 @@ namespace sync
 	/// backup's state, each file as the archive its index names holds it; the sources are walked
 	/// as the right side. With several sources
 	/// each one is a root child named "(i) FolderName". What the backup holds and the source lacks
-	/// or has otherwise is restored, in the direction the restorer of the task's method acts on
-	/// (MoveLeft and DeleteLeft for incremental backups, MoveRight and DeleteRight for the
-	/// others); what only the source has is left alone.
+	/// or has otherwise is restored (MoveRight, as the restore page shows and sets it; the
+	/// incremental restorer is handed MoveLeft and DeleteLeft instead, see ForIncrementalRestore);
+	/// what only the source has is left alone.
 	/// </summary>
 	public class RestoreAnalyse
 	{
@@ -217,7 +217,6 @@ namespace sync
 		/// </summary>
 		private void SetDefault(SyncNode node)
 		{
-			ISyncNode.SyncState restore = Incremental ? ISyncNode.SyncState.MoveLeft : ISyncNode.SyncState.MoveRight;
 			if (!node.leftexists)
 			{
 				foreach (ISyncNode child in node.childfolders)
@@ -230,7 +229,7 @@ namespace sync
 			if (!node.IsFolder)
 			{
 				bool same = node.rightexists && node[false] == node.get_rightfilesize(false) && Math.Abs(node.leftdate.Subtract(node.rightdate).TotalMinutes) <= 1.0;
-				node.DefaultState = same && !Incremental ? ISyncNode.SyncState.Equal : restore;
+				node.DefaultState = same && !Incremental ? ISyncNode.SyncState.Equal : ISyncNode.SyncState.MoveRight;
 				return;
 			}
 			int all = node.childfiles.Count + node.childfolders.Count;
@@ -249,7 +248,23 @@ namespace sync
 			else if (node.rightexists && equal + skip == all)
 				node.DefaultState = ISyncNode.SyncState.Skip;
 			else
-				node.DefaultState = restore;
+				node.DefaultState = ISyncNode.SyncState.MoveRight;
+		}
+
+		/// <summary>
+		/// The incremental restorer restores MoveLeft and deletes DeleteLeft from the target: the
+		/// page's MoveRight and DeleteRight of node and everything beneath it are handed over so.
+		/// </summary>
+		public static void ForIncrementalRestore(SyncNode node)
+		{
+			foreach (ISyncNode child in node.childfolders)
+				ForIncrementalRestore((SyncNode)child);
+			foreach (ISyncNode child in node.childfiles)
+				ForIncrementalRestore((SyncNode)child);
+			if (node.action == ISyncNode.SyncAction.MoveRight)
+				node[false, false, false] = ISyncNode.SyncState.MoveLeft;
+			else if (node.action == ISyncNode.SyncAction.DeleteRight)
+				node[false, false, false] = ISyncNode.SyncState.DeleteLeft;
 		}
 
 		private static void Count(ISyncNode.SyncState state, ref int equal, ref int skip)

@@ -163,5 +163,42 @@ namespace sync.Tests
                 Assert.Equal("bravo " + Old.ToString("s"), Read(left, "docs/b.txt"));
             }
         }
+
+        [Fact]
+        public void AnIncrementalRestoreFollowsTheRowsClickedOutAndBackOnThePage()
+        {
+            using (Folders f = new Folders())
+            {
+                string left = Damage(f, f.Dir("left")), folder = f.Dir("backups");
+                Task task = f.NewTask(TaskInfo.TaskMethod.BackupIncremental, left, left);
+                task.Target = new ConnectionInfo(folder, "\\", "", "", "", IConnection.ConnectionType.Local, folder, 0, null, null, null);
+                Backup(ref task);
+                File.Delete(Path.Combine(left, "a.txt"));
+                Directory.Delete(Path.Combine(left, "docs"), true);
+
+                PreviousBackupInfo backups = (PreviousBackupInfo)task.Info.Tag;
+                BackupState state = new ZipConnection(backups.GetBackupItem(0).filename, "/").GetBackupState();
+                Analyse(ref task, state);
+                Assert.Equal(10, task.Tree.NeedRight);
+                // A click on a row's icon takes it out; a second one puts it back.
+                Click((SyncNode)task.Tree.childfiles["a.txt"], 2);
+                Click((SyncNode)((SyncNode)task.Tree.childfolders["docs"]).childfiles["b.txt"], 1);
+                Assert.Equal(5, task.Tree.NeedRight);
+                Assert.False(new IncrementalRestore(ref task, ref state, ref backups).Sync(false));
+
+                Assert.Equal("alpha", File.ReadAllText(Path.Combine(left, "a.txt")));
+                Assert.False(File.Exists(Path.Combine(left, "docs", "b.txt")));
+            }
+        }
+
+        private static void Click(SyncNode node, int times)
+        {
+            SynapticEffect.Forms.TreeListNode row = new SynapticEffect.Forms.TreeListNode();
+            Control parent = new Control();
+            RestoreControl.NeedCallback need = null;
+            SynapticEffect.Forms.IListViewControl control = new RestoreControl(ref node, ref row, ref parent, new ImageList(), ref need);
+            for (int i = 0; i < times; i++)
+                control.MouseDown(parent, new MouseEventArgs(MouseButtons.Left, 1, 8, 12, 0));
+        }
     }
 }
