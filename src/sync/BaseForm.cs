@@ -1206,9 +1206,10 @@ namespace sync
 			_MainForm = new MainForm(ref self);
 			_MainForm.Show();
 			// Mono on X11 draws this white form, which Windows keeps see-through, as a white box:
-			// there it is hidden while idle.
+			// there it is hidden while idle, once it has been shown, as a task run at start may
+			// pump messages before that.
 			if (Type.GetType("Mono.Runtime") != null)
-				BeginInvoke(new Callback(Hide));
+				Shown += (s, a) => BeginInvoke(new Callback(Hide));
 		}
 
         private void MainForm_FormClosed(object sender, System.Windows.Forms.FormClosedEventArgs e)

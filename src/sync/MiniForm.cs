@@ -306,8 +306,10 @@ namespace sync
             {
                 // The height is 8 plus 20 per row. For example, 3 rows give a client height of 68.
                 // This assigns the Size property declared here, so the height lock is applied
-                // again.
-                Size = new Size(ClientSize.Width, 8 + 20 * ListView1.Items.Count);
+                // again. A window of that height already is left as it is, as under X11 each
+                // setting of the size is answered with another resize.
+                if (ClientSize.Height != 8 + 20 * ListView1.Items.Count)
+                    Size = new Size(ClientSize.Width, 8 + 20 * ListView1.Items.Count);
                 ListView1.Columns[0].Width = ClientSize.Width;
                 Location = new Point(Screen.PrimaryScreen.WorkingArea.Width - Width, Screen.PrimaryScreen.WorkingArea.Height - Height);
             }
