@@ -425,6 +425,9 @@ namespace sync
             MyTabPage page = _pages[tab];
             _pages.Remove(tab);
             _panels.Remove(tab);
+            // A task removed from the list while it ran wrote its task file again at its end.
+            if (_tasks.TryGetValue(tab, out Task closed) && Listed(id) == null)
+                File.Delete(closed.Info.TaskFile);
             _tasks.Remove(tab);
             _realtime.Remove(id);
             _mini.RemoveItem(id);
