@@ -40,6 +40,8 @@ namespace sync
         private readonly Dictionary<RibbonTab, IProcessPanel> _panels = new Dictionary<RibbonTab, IProcessPanel>();
         /// <summary>The task that each sync or backup tab runs; it takes the task's settings as the list holds them.</summary>
         private readonly Dictionary<RibbonTab, Task> _tasks = new Dictionary<RibbonTab, Task>();
+        /// <summary>The task list that last held each sync or backup tab's task.</summary>
+        private readonly Dictionary<RibbonTab, string> _lists = new Dictionary<RibbonTab, string>();
         /// <summary>Tasks whose start was reported and whose finish was not yet.</summary>
         private readonly HashSet<string> _running = new HashSet<string>();
         /// <summary>Real-time tasks, analysed again after every run until they are stopped.</summary>
@@ -351,6 +353,7 @@ namespace sync
                 analysetab.InitializeComponent();
                 tab = analysetab;
                 _tasks[tab] = task;
+                _lists[tab] = _config.LastTaskList;
             }
             IProcessTab process = (IProcessTab)tab;
             process.AnalysisStarted += taskid => { Started(taskid); _mini.AnalysisStart(taskid); };
@@ -425,10 +428,12 @@ namespace sync
             MyTabPage page = _pages[tab];
             _pages.Remove(tab);
             _panels.Remove(tab);
-            // A task removed from the list while it ran wrote its task file again at its end.
-            if (_tasks.TryGetValue(tab, out Task closed) && Listed(id) == null)
+            // A task removed from its list while it ran wrote its task file again at its end; a
+            // task of another list keeps its file.
+            if (_tasks.TryGetValue(tab, out Task closed) && Listed(id) == null && _lists[tab] == _config.LastTaskList)
                 File.Delete(closed.Info.TaskFile);
             _tasks.Remove(tab);
+            _lists.Remove(tab);
             _realtime.Remove(id);
             _mini.RemoveItem(id);
             tab.Dispose();
@@ -553,8 +558,12 @@ namespace sync
                 TaskInfo listed = Listed(((IProcessTab)tab).TaskID);
                 if (listed == null)
                     ((IProcessTab)tab).Kill();
-                else if (_tasks.ContainsKey(tab) && !_panels[tab].Running)
-                    _tasks[tab].Info = listed;
+                else if (_tasks.ContainsKey(tab))
+                {
+                    _lists[tab] = _config.LastTaskList;
+                    if (!_panels[tab].Running)
+                        _tasks[tab].Info = listed;
+                }
             }
         }
         #endregion

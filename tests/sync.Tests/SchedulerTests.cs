@@ -151,6 +151,41 @@ namespace sync.Tests
             }
         }
 
+        [Fact]
+        public void OpeningARecentListClosesTheOpenTabOfATaskOfTheListBeforeAndKeepsItsTaskFile()
+        {
+            using (Folders f = new Folders())
+            {
+                string left = f.Dir("left"), right = f.Dir("right");
+                f.Write("left/a.txt", "alpha");
+                TaskInfo info = f.NewTask(TaskInfo.TaskMethod.TwowayUpdate, left, right).Info;
+                info.ScheduleInfo = new TaskScheduleInfo(TaskScheduleInfo.ScheduleFrequency.Manual, false, false, false, false);
+                object other = new TaskList(), list = new TaskList { info };
+                Serializer.write(Path.Combine(f.Root, "other.lst"), ref other);
+                Serializer.write(Path.Combine(f.Root, "list.lst"), ref list);
+                Config settings = new Config();
+                settings.SetTask(Path.Combine(f.Root, "other.lst"));
+                settings.SetTask(Path.Combine(f.Root, "list.lst"));
+                int tabs = 0;
+                RunProgram(f, new TaskList(), settings, (scheduler, main, step) =>
+                {
+                    Ribbon ribbon = PanelTests.Controls(main).OfType<Ribbon>().Single();
+                    if (step == 0)
+                        main.StartTask(info.TaskID, false, true, false, false, false);
+                    else if (File.Exists(info.TaskFile) && ribbon.Tabs.Count == 2 && ribbon.Tabs[1].Text.EndsWith("(Complete)"))
+                    {
+                        RibbonButton recent = ribbon.Tabs[0].Panels.SelectMany(p => p.Items).Single(b => b.Text == "Recent");
+                        typeof(RibbonButton).GetMethod("PerformClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(recent.DropDownItems[0], null);
+                        tabs = ribbon.Tabs.Count;
+                    }
+                    return tabs > 0 || step > 60;
+                });
+
+                Assert.Equal(1, tabs);
+                Assert.True(File.Exists(info.TaskFile), "the task file of the list before was deleted");
+            }
+        }
+
         /// <summary>Calls open while a timer serves the dialog it shows, until serve is done with it.</summary>
         private static void Answer(Func<Form> dialog, Func<Form, bool> serve, Action open)
         {
