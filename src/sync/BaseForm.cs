@@ -1212,6 +1212,19 @@ namespace sync
 				Shown += (s, a) => BeginInvoke(new Callback(Hide));
 		}
 
+		/// <summary>
+		/// Under Mono the borderless form is an X11 pop-up (WS_POPUP), which no window manager takes
+		/// over, so a window manager that maps it late cannot undo its Hide.
+		/// </summary>
+		protected override System.Windows.Forms.CreateParams CreateParams {
+			get {
+				System.Windows.Forms.CreateParams cp = base.CreateParams;
+				if (Type.GetType("Mono.Runtime") != null)
+					cp.Style |= unchecked((int) 0x80000000);
+				return cp;
+			}
+		}
+
         private void MainForm_FormClosed(object sender, System.Windows.Forms.FormClosedEventArgs e)
         {
             AppClose();

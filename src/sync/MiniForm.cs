@@ -317,7 +317,16 @@ namespace sync
 
         private void MiniForm_Move(object sender, EventArgs e)
         {
-            if (!_hidden)
+            // A window manager maximizes the window itself, without the messages WndProc takes,
+            // and Mono on 64-bit systems reads its state as normal: a window that the snap below
+            // cannot leave at the working area's top left was maximized there, and the main window
+            // opens as WndProc opens it.
+            if (Location == Screen.PrimaryScreen.WorkingArea.Location & !_hidden)
+            {
+                _base.Show();
+                Hide();
+            }
+            else if (!_hidden)
             {
                 // Any move snaps the window back to the corner, so it cannot be dragged away.
                 Location = new Point(Screen.PrimaryScreen.WorkingArea.Width - Width, Screen.PrimaryScreen.WorkingArea.Height - Height);
