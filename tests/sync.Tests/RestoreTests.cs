@@ -41,6 +41,22 @@ namespace sync.Tests
             return left;
         }
 
+        /// <summary>An incremental backup task of left into a backups folder, backed up once.</summary>
+        private static Task BackedUpIncrementally(Folders f, string left)
+        {
+            string folder = f.Dir("backups");
+            Task task = f.NewTask(TaskInfo.TaskMethod.BackupIncremental, left, left);
+            task.Target = new ConnectionInfo(folder, "\\", "", "", "", IConnection.ConnectionType.Local, folder, 0, null, null, null);
+            Backup(ref task);
+            return task;
+        }
+
+        /// <summary>The state of the backup with that index, as its archive holds it.</summary>
+        private static BackupState State(PreviousBackupInfo backups, int index)
+        {
+            return new ZipConnection(backups.GetBackupItem(index).filename, "/").GetBackupState();
+        }
+
         [Fact]
         public void ACopyBackupIsRestoredOverChangedAndDeletedFiles()
         {
@@ -113,10 +129,8 @@ namespace sync.Tests
         {
             using (Folders f = new Folders())
             {
-                string left = Damage(f, f.Dir("left")), folder = f.Dir("backups");
-                Task task = f.NewTask(TaskInfo.TaskMethod.BackupIncremental, left, left);
-                task.Target = new ConnectionInfo(folder, "\\", "", "", "", IConnection.ConnectionType.Local, folder, 0, null, null, null);
-                Backup(ref task);
+                string left = Damage(f, f.Dir("left"));
+                Task task = BackedUpIncrementally(f, left);
                 Thread.Sleep(1100);
                 f.Write("left/a.txt", "alpha two", New);
                 Backup(ref task);
@@ -124,14 +138,14 @@ namespace sync.Tests
                 File.Delete(Path.Combine(left, "docs", "b.txt"));
 
                 PreviousBackupInfo backups = (PreviousBackupInfo)task.Info.Tag;
-                BackupState older = new ZipConnection(backups.GetBackupItem(0).filename, "/").GetBackupState();
+                BackupState older = State(backups, 0);
                 Analyse(ref task, older);
                 Assert.False(new IncrementalRestore(ref task, ref older, ref backups).Sync(false));
 
                 Assert.Equal("alpha", File.ReadAllText(Path.Combine(left, "a.txt")));
                 Assert.Equal("bravo", File.ReadAllText(Path.Combine(left, "docs", "b.txt")));
 
-                BackupState newer = new ZipConnection(backups.GetBackupItem(1).filename, "/").GetBackupState();
+                BackupState newer = State(backups, 1);
                 Analyse(ref task, newer);
                 Assert.False(new IncrementalRestore(ref task, ref newer, ref backups).Sync(false));
                 Assert.Equal("alpha two", File.ReadAllText(Path.Combine(left, "a.txt")));
@@ -143,10 +157,8 @@ namespace sync.Tests
         {
             using (Folders f = new Folders())
             {
-                string left = Damage(f, f.Dir("left")), folder = f.Dir("backups");
-                Task task = f.NewTask(TaskInfo.TaskMethod.BackupIncremental, left, left);
-                task.Target = new ConnectionInfo(folder, "\\", "", "", "", IConnection.ConnectionType.Local, folder, 0, null, null, null);
-                Backup(ref task);
+                string left = Damage(f, f.Dir("left"));
+                Task task = BackedUpIncrementally(f, left);
                 Thread.Sleep(1100);
                 f.Write("left/a.txt", "alpha two", New);
                 Directory.Delete(Path.Combine(left, "docs"), true);
@@ -154,7 +166,7 @@ namespace sync.Tests
                 File.Delete(Path.Combine(left, "a.txt"));
 
                 PreviousBackupInfo backups = (PreviousBackupInfo)task.Info.Tag;
-                BackupState older = new ZipConnection(backups.GetBackupItem(0).filename, "/").GetBackupState();
+                BackupState older = State(backups, 0);
                 Analyse(ref task, older);
                 Assert.Equal(Old, ((SyncNode)task.Tree.childfiles["a.txt"]).leftdate);
                 Assert.False(new IncrementalRestore(ref task, ref older, ref backups).Sync(false));
@@ -169,15 +181,13 @@ namespace sync.Tests
         {
             using (Folders f = new Folders())
             {
-                string left = Damage(f, f.Dir("left")), folder = f.Dir("backups");
-                Task task = f.NewTask(TaskInfo.TaskMethod.BackupIncremental, left, left);
-                task.Target = new ConnectionInfo(folder, "\\", "", "", "", IConnection.ConnectionType.Local, folder, 0, null, null, null);
-                Backup(ref task);
+                string left = Damage(f, f.Dir("left"));
+                Task task = BackedUpIncrementally(f, left);
                 File.Delete(Path.Combine(left, "a.txt"));
                 Directory.Delete(Path.Combine(left, "docs"), true);
 
                 PreviousBackupInfo backups = (PreviousBackupInfo)task.Info.Tag;
-                BackupState state = new ZipConnection(backups.GetBackupItem(0).filename, "/").GetBackupState();
+                BackupState state = State(backups, 0);
                 Analyse(ref task, state);
                 Assert.Equal(10, task.Tree.NeedRight);
                 // A click on a row's icon takes it out; a second one puts it back.
