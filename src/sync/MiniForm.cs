@@ -242,6 +242,9 @@ namespace sync
 
         public new void Show()
         {
+            // A window hidden away from its corner (a maximize leaves it at the top left) shows
+            // there again.
+            Location = new Point(Screen.PrimaryScreen.WorkingArea.Width - Width, Screen.PrimaryScreen.WorkingArea.Height - Height);
             // _hidden stops the Resize and Move handlers from repositioning a window that is not
             // shown.
             _hidden = false;
@@ -318,10 +321,11 @@ namespace sync
         private void MiniForm_Move(object sender, EventArgs e)
         {
             // A window manager maximizes the window itself, without the messages WndProc takes,
-            // and Mono on 64-bit systems reads its state as normal: a window that the snap below
-            // cannot leave at the working area's top left was maximized there, and the main window
-            // opens as WndProc opens it.
-            if (Location == Screen.PrimaryScreen.WorkingArea.Location & !_hidden)
+            // and Mono on 64-bit systems reads its state as normal: a window that it has moved to
+            // the working area's top left and grown to the one pixel of height the lock leaves was
+            // maximized there (a drag keeps the height), and the main window opens as WndProc
+            // opens it.
+            if (Location == Screen.PrimaryScreen.WorkingArea.Location & Size.Height == MaximumSize.Height & !_hidden)
             {
                 _base.Show();
                 Hide();

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Drawing;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -184,6 +185,57 @@ namespace sync.Tests
                 Assert.Equal(1, tabs);
                 Assert.True(File.Exists(info.TaskFile), "the task file of the list before was deleted");
             }
+        }
+
+        [Fact]
+        public void TheMiniWindowSnapsBackFromADragToTheTopLeftAndOpensTheMainWindowOnlyWhenMaximizedThere()
+        {
+            using (Folders f = new Folders())
+            {
+                f.Write("left/a.txt", "alpha");
+                TaskInfo info = f.NewTask(TaskInfo.TaskMethod.OnewayMirror, f.Dir("left"), f.Dir("right")).Info;
+                info.ScheduleInfo = new TaskScheduleInfo(TaskScheduleInfo.ScheduleFrequency.Manual, false, false, false, false);
+                bool dragged = false, opened = true, maximized = false, shown = false;
+                int closed = -1;
+                RunProgram(f, new TaskList { info }, new Config(), (scheduler, main, step) =>
+                {
+                    Ribbon ribbon = PanelTests.Controls(main).OfType<Ribbon>().Single();
+                    MiniForm mini = Application.OpenForms.OfType<MiniForm>().SingleOrDefault();
+                    if (step == 0)
+                        main.StartTask(info.TaskID, false, true, false, false, false);
+                    else if (closed < 0 && ribbon.Tabs.Count == 2 && ribbon.Tabs[1].Text.EndsWith("(Complete)"))
+                    {
+                        main.Close(false);
+                        closed = step;
+                    }
+                    else if (closed > 0 && step == closed + 2)
+                    {
+                        mini.Location = Screen.PrimaryScreen.WorkingArea.Location;
+                        dragged = AtCorner(mini);
+                        opened = main.Visible;
+                        // A window manager's maximize: the top left, at the most height the window allows.
+                        mini.Bounds = new Rectangle(Screen.PrimaryScreen.WorkingArea.Location, mini.MaximumSize);
+                        maximized = main.Visible && !mini.Visible;
+                        main.Close(false);
+                    }
+                    else if (closed > 0 && step == closed + 4)
+                    {
+                        shown = AtCorner(mini);
+                        return true;
+                    }
+                    return step > 60;
+                });
+
+                Assert.True(dragged, "a drag to the top left did not snap back");
+                Assert.False(opened, "a drag opened the main window");
+                Assert.True(maximized, "a maximize did not open the main window");
+                Assert.True(shown, "the mini window showed again away from its corner");
+            }
+        }
+
+        private static bool AtCorner(Form mini)
+        {
+            return mini.Bounds.Right == Screen.PrimaryScreen.WorkingArea.Right && mini.Bounds.Bottom == Screen.PrimaryScreen.WorkingArea.Bottom;
         }
 
         /// <summary>Calls open while a timer serves the dialog it shows, until serve is done with it.</summary>
