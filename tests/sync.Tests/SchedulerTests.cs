@@ -1,7 +1,7 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Drawing;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -76,7 +76,7 @@ namespace sync.Tests
                     Ribbon ribbon = PanelTests.Controls(main).OfType<Ribbon>().Single();
                     if (step == 0)
                         main.StartTask(first.TaskID, false, true, false, false, false);
-                    else if (open == null && ribbon.Tabs.Count == 2 && ribbon.Tabs[1].Text.EndsWith("(Complete)"))
+                    else if (open == null && Complete(ribbon))
                     {
                         open = ribbon.Tabs[1];
                         f.Write("left/c.txt", "gamma");
@@ -114,10 +114,8 @@ namespace sync.Tests
         {
             using (Folders f = new Folders())
             {
+                TaskInfo info = ManualTask(f, TaskInfo.TaskMethod.OnewayMirror);
                 string left = f.Dir("left"), right = f.Dir("right");
-                f.Write("left/a.txt", "alpha");
-                TaskInfo info = f.NewTask(TaskInfo.TaskMethod.OnewayMirror, left, right).Info;
-                info.ScheduleInfo = new TaskScheduleInfo(TaskScheduleInfo.ScheduleFrequency.Manual, false, false, false, false);
                 int tabs = 0;
                 RunProgram(f, new TaskList { info }, new Config(), (scheduler, main, step) =>
                 {
@@ -125,7 +123,7 @@ namespace sync.Tests
                     TaskPanel list = (TaskPanel)typeof(MainForm).GetField("_taskpanel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
                     if (step == 0)
                         main.StartTask(info.TaskID, false, true, false, false, false);
-                    else if (!File.Exists(Path.Combine(left, "b.txt")) && ribbon.Tabs.Count == 2 && ribbon.Tabs[1].Text.EndsWith("(Complete)"))
+                    else if (!File.Exists(Path.Combine(left, "b.txt")) && Complete(ribbon))
                     {
                         f.Write("right/extra.txt", "kept");
                         f.Write("left/b.txt", "beta");
@@ -157,10 +155,7 @@ namespace sync.Tests
         {
             using (Folders f = new Folders())
             {
-                string left = f.Dir("left"), right = f.Dir("right");
-                f.Write("left/a.txt", "alpha");
-                TaskInfo info = f.NewTask(TaskInfo.TaskMethod.TwowayUpdate, left, right).Info;
-                info.ScheduleInfo = new TaskScheduleInfo(TaskScheduleInfo.ScheduleFrequency.Manual, false, false, false, false);
+                TaskInfo info = ManualTask(f, TaskInfo.TaskMethod.TwowayUpdate);
                 object other = new TaskList(), list = new TaskList { info };
                 Serializer.write(Path.Combine(f.Root, "other.lst"), ref other);
                 Serializer.write(Path.Combine(f.Root, "list.lst"), ref list);
@@ -173,7 +168,7 @@ namespace sync.Tests
                     Ribbon ribbon = PanelTests.Controls(main).OfType<Ribbon>().Single();
                     if (step == 0)
                         main.StartTask(info.TaskID, false, true, false, false, false);
-                    else if (File.Exists(info.TaskFile) && ribbon.Tabs.Count == 2 && ribbon.Tabs[1].Text.EndsWith("(Complete)"))
+                    else if (File.Exists(info.TaskFile) && Complete(ribbon))
                     {
                         RibbonButton recent = ribbon.Tabs[0].Panels.SelectMany(p => p.Items).Single(b => b.Text == "Recent");
                         typeof(RibbonButton).GetMethod("PerformClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(recent.DropDownItems[0], null);
@@ -192,9 +187,7 @@ namespace sync.Tests
         {
             using (Folders f = new Folders())
             {
-                f.Write("left/a.txt", "alpha");
-                TaskInfo info = f.NewTask(TaskInfo.TaskMethod.OnewayMirror, f.Dir("left"), f.Dir("right")).Info;
-                info.ScheduleInfo = new TaskScheduleInfo(TaskScheduleInfo.ScheduleFrequency.Manual, false, false, false, false);
+                TaskInfo info = ManualTask(f, TaskInfo.TaskMethod.OnewayMirror);
                 bool dragged = false, opened = true, maximized = false, shown = false;
                 int closed = -1;
                 RunProgram(f, new TaskList { info }, new Config(), (scheduler, main, step) =>
@@ -203,7 +196,7 @@ namespace sync.Tests
                     MiniForm mini = Application.OpenForms.OfType<MiniForm>().SingleOrDefault();
                     if (step == 0)
                         main.StartTask(info.TaskID, false, true, false, false, false);
-                    else if (closed < 0 && ribbon.Tabs.Count == 2 && ribbon.Tabs[1].Text.EndsWith("(Complete)"))
+                    else if (closed < 0 && Complete(ribbon))
                     {
                         main.Close(false);
                         closed = step;
@@ -233,6 +226,22 @@ namespace sync.Tests
             }
         }
 
+        /// <summary>A manual task from left, holding a.txt, to right.</summary>
+        private static TaskInfo ManualTask(Folders f, TaskInfo.TaskMethod method)
+        {
+            f.Write("left/a.txt", "alpha");
+            TaskInfo info = f.NewTask(method, f.Dir("left"), f.Dir("right")).Info;
+            info.ScheduleInfo = new TaskScheduleInfo(TaskScheduleInfo.ScheduleFrequency.Manual, false, false, false, false);
+            return info;
+        }
+
+        /// <summary>The task's tab, the one beside Home, shows its run complete.</summary>
+        private static bool Complete(Ribbon ribbon)
+        {
+            return ribbon.Tabs.Count == 2 && ribbon.Tabs[1].Text.EndsWith("(Complete)");
+        }
+
+        /// <summary>The window sits in the working area's bottom-right corner.</summary>
         private static bool AtCorner(Form mini)
         {
             return mini.Bounds.Right == Screen.PrimaryScreen.WorkingArea.Right && mini.Bounds.Bottom == Screen.PrimaryScreen.WorkingArea.Bottom;
