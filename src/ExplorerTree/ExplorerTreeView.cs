@@ -141,7 +141,6 @@ public partial class ExplorerTreeView:UserControl
             this.treeWnd.Password = "";
             m_viewtype = value;
 			this.Cursor = Cursors.WaitCursor;
-			this.Cursor.Dispose();
 			LoadRootNodes();
             this.Cursor = Cursors.Arrow;
 		}
