@@ -103,7 +103,7 @@ namespace ExplorerTree
                         // Keeps only the first segment after the root node, e.g.
                         // "Network\srv1\share\dir" becomes "srv1\share\dir", then "srv1". That
                         // segment is passed to LogonUser as the domain.
-                        s = s.Substring(s.IndexOf(@"\")).Trim('\\');
+                        s = s.IndexOf(@"\") < 0 ? "" : s.Substring(s.IndexOf(@"\")).Trim('\\');
                         if (s.Contains(@"\"))
                             s = s.Substring(0, s.IndexOf(@"\")).Trim('\\');
                         // Logs on again only when the server segment differs from the last one or
