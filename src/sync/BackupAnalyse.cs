@@ -253,6 +253,10 @@ using System.Runtime.CompilerServices;
 			} else {
 				tnode = (SyncNode)_task.Tree.childfolders[subfolder];
 			}
+			if (tnode == null)
+			{
+				return new FileNode();
+			}
 			FileNode root = new FileNode(ref tnode);
 			
 			long len = 0;
