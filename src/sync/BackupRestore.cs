@@ -78,6 +78,7 @@ namespace sync
 			int i;
 			string dir;
 			ISyncNode tmpnode;
+			bool preverrors = false;
 
 			if (_task.SourceCount == 1)
 				return SyncSingle(save);
@@ -107,6 +108,8 @@ namespace sync
 
 			for (i = 0; i < _task.SourceCount & !_cancel; i++)
 			{
+				preverrors = preverrors | _errors;
+				_errors = false;
 				_rightcon = _task[i].GetConnection();
 				dir = _tree.childfolders[i].displayname;
 				_leftcon = _task.Target.GetConnection();
@@ -138,8 +141,8 @@ namespace sync
 					}
 				}
 
-				// _errors is never reset between sources, so after one source fails every later
-				// source is skipped.
+				// _errors covers only the current source; failures of earlier sources are kept in
+				// preverrors.
 				if (!_cancel & !_errors)
 				{
 					try
@@ -209,6 +212,7 @@ namespace sync
 				}
 			}
 
+			_errors = _errors | preverrors;
 			_endtime = DateAndTime.Now;
 
 			// In realtime mode a cancel is not recorded as Canceled and falls through to the error
