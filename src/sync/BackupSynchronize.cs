@@ -1380,6 +1380,23 @@ namespace sync
                     {
                     }
                 }
+                else if (!_config.SafeCopy)
+                {
+                    try
+                    {
+                        if (toleft)
+                        {
+                            destination.Delete(ConvertPath(file.leftfullname, destination.DirectorySeperator));
+                        }
+                        else
+                        {
+                            destination.Delete(ConvertPath(file.rightfullname, destination.DirectorySeperator));
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
                 else if (_config.SafeCopy)
                 {
                     try
