@@ -289,7 +289,7 @@ namespace sync
 		private const int EWX_LOGOFF = 0;
 		private const int EWX_REBOOT = 2;
 		private const int EWX_SHUTDOWN = 1;
-		[System.Runtime.InteropServices.DllImport("user32", SetLastError = true)]private static extern long ExitWindowsEx(long uFlags, long dwReserved);
+		[System.Runtime.InteropServices.DllImport("user32", SetLastError = true)]private static extern int ExitWindowsEx(int uFlags, int dwReserved);
 		private double prev;
 		private double prevtime;
 
@@ -356,7 +356,7 @@ namespace sync
 					IntPtr p = aMessage.LParam;
 					// The logoff flag in LParam selects logoff. Any other value is treated as
 					// shutdown, and AppClose later decides between shutdown and restart.
-					if (p.ToInt64() == ENDSESSION_LOGOFF)
+					if ((p.ToInt64() & ENDSESSION_LOGOFF) != 0)
 					{
 						_closeaction = CloseAction.Logoff;
 					}
@@ -1037,7 +1037,8 @@ namespace sync
 
 		/// <summary>
 		/// The skip-day check uses the weekday at the moment the timer fires. On a skipped day
-		/// nothing is queued, and the timer moves to the next midnight with its period kept.
+		/// nothing is queued, and the timer moves to the next midnight (for daily tasks, to the
+		/// next day's start time of day) with its period kept.
 		/// Example: firing at 14:30 gives tomorrow 14:30 minus 14:30, which is tomorrow 00:00, so
 		/// the delay is 9 h 30 min.
 		/// </summary>
@@ -1094,7 +1095,7 @@ namespace sync
 				{
 				    var t = DateAndTime.Now.AddDays(1);
 				    var t2 = new System.TimeSpan(t.Hour, t.Minute, t.Second);
-				    t = t.Subtract(t2);
+				    t = t.Subtract(t2).Add(new System.TimeSpan(_tasks[state].ScheduleInfo.StartDateTime.Hour, _tasks[state].ScheduleInfo.StartDateTime.Minute, _tasks[state].ScheduleInfo.StartDateTime.Second));
 				    var timeTo = t.Subtract(DateAndTime.Now);
 				    var period = new System.TimeSpan(_tasks[state].ScheduleInfo.RunPeriod, 0, 0, 0);
 				    _tasktimers[index].Change(timeTo, period);
@@ -1117,6 +1118,11 @@ namespace sync
 
 		private void AddToQueue(string id)
 		{
+			if (InvokeRequired)
+			{
+				Invoke(new Action<string>(AddToQueue), id);
+				return;
+			}
 			// Duplicates are not queued, but starttask still runs so a free slot gets used.
 			if ((!_taskqueue.Contains(id) & !_runningtasks.Contains(id)))
 			{
