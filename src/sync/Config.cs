@@ -427,6 +427,7 @@ namespace sync
                     }
                     catch (Exception ex)
                     {
+                        throw;
                     }
                 }
                 refreshServer();
