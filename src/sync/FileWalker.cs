@@ -120,7 +120,8 @@ namespace sync
 					skipfolder = true;
 				}
 			}
-			foreach ( string exclude in _exclude) {
+			foreach ( string excludeEntry in _exclude) {
+				string exclude = excludeEntry.Replace(_connection.DirectorySeperator, @"\");
 				// Excludes are checked after includes with >=, so an exclude of equal length beats
 				// an include.
 				if (path.StartsWith(exclude) & (exclude.EndsWith(@"\") | string.CompareOrdinal(exclude, path) == 0) && exclude.Length >= filter.Length) {
