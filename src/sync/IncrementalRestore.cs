@@ -177,6 +177,8 @@ namespace sync
 			{
 				string name = _tree.childfolders[i].displayname;
 				_subroot = name;
+				bool preverrors = _errors;
+				_errors = false;
 				_leftconindex = -1;
 				_rightcon = _task[i].GetConnection();
 				if (!_cancel)
@@ -221,8 +223,8 @@ namespace sync
 							break;
 						}
 				}
-				// If opening the connection set _errors, that root and every later root are
-				// skipped, because _errors is never cleared inside the loop.
+				// If opening the connection set _errors, that root is skipped. Errors from earlier
+				// roots are held aside and merged back after each root.
 				if (!_cancel & !_errors)
 				{
 					recursivesync(ref item, ref backupState);
@@ -231,6 +233,7 @@ namespace sync
 				{
 					item.action = ISyncNode.SyncAction.Done;
 				}
+				_errors = _errors | preverrors;
 				try
 				{
 					if (_rightcon.Connected)
@@ -817,6 +820,7 @@ namespace sync
 
 			// Delete the destination file if the SafeCopy option is disabled (uses more bandwidth)
 			bool hasErr = false;
+			bool moved = false;
 			if (!_config.SafeCopy && destination.FileExists(ConvertPath(file.rightfullname, destination.DirectorySeperator)))
 			{
 				if (_config.SavePrevious)
@@ -832,6 +836,7 @@ namespace sync
 							CreatePath(ref destination, ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator));
 						}
 						destination.Rename(ConvertPath(file.rightfullname, destination.DirectorySeperator), ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator));
+						moved = true;
 					}
 					catch (Exception e)
 					{
@@ -856,7 +861,18 @@ namespace sync
 			}
 			if (_cancel)
 			{
-				return;
+				// Rollback changes if necessary
+				if (moved)
+				{
+					try
+					{
+						destination.Rename(ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator), ConvertPath(file.rightfullname, destination.DirectorySeperator));
+					}
+					catch (Exception ex)
+					{
+					}
+				}
+				throw new Exception("Copy cancelled");
 			}
 
 			// Get source file details
