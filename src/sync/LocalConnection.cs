@@ -564,6 +564,8 @@ namespace sync
                                         root = root + DirectorySeperator;
                                     }
 
+                                    loadVss();
+
                                     _vss = new AlphaVss.VssBackup();
                                     _vss.Setup(root);
                                   
