@@ -219,7 +219,7 @@ public class MobileConnection : IConnection
 		{
 			file = file.TrimEnd(Conversions.ToChar(DirectorySeperator));
 			int ls = file.LastIndexOf(DirectorySeperator);
-			if (ls > 0)
+			if (ls >= 0)
 				directory = file.Substring(0, ls + 1);
 			else
 				directory = "";
@@ -551,7 +551,7 @@ public class MobileConnection : IConnection
 		{
 			// due to the way we get FileInfo from a file, we need to create the file and look at the creation date
 			string r = GetRandomString(10) + ".tmp";
-			while (FileExists(r))
+			while (FileExists(DirectorySeperator + r))
 				r = GetRandomString(10) + ".tmp";
 			string rr = Root + DirectorySeperator + r;
 			System.IO.Stream tfs = myrapi.CopyFileToDevice(rr, true);
@@ -563,7 +563,7 @@ public class MobileConnection : IConnection
 			DateTime ct = DateAndTime.Now;
 			FileInformation fi = FileDetail(r, DirectorySeperator);
 			DateTime ft = fi.FileDateTime;
-			Delete(r);
+			Delete(DirectorySeperator + r);
 			// The offset is host time minus device file time, so a positive value means the device
 			// clock is behind.
 			_timediff = ct.Subtract(ft);
@@ -578,7 +578,7 @@ public class MobileConnection : IConnection
 		{
 			file = file.TrimEnd(Conversions.ToChar(DirectorySeperator));
 			int ls = file.LastIndexOf(DirectorySeperator);
-			if (ls > 0)
+			if (ls >= 0)
 				fullPath = file.Substring(0, ls + 1);
 			else
 				fullPath = "";
