@@ -74,7 +74,7 @@ namespace sync
                 Exception exception2 = exception;
                 string message = exception2.Message;
                 ProjectData.ClearProjectError();
-                return message;
+                throw;
             }
         }
     }
