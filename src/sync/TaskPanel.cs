@@ -125,13 +125,14 @@ namespace sync
 			{
 				try
 				{
-					// An unreadable or wrong-typed file falls back to an empty list, and the next
-					// SaveTaskList overwrites that file.
+					// An unreadable or wrong-typed file falls back to an empty list, and SaveTaskList
+					// leaves that file untouched.
 					this._tasks = (TaskList) Serializer.read(taskfile.FullName);
 				}
 				catch (Exception e)
 				{
 					this._tasks = new TaskList();
+					this._tasksfile = null;
 				}
 			}
 			else
