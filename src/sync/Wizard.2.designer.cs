@@ -854,7 +854,7 @@ namespace sync
 					var RegKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows Live Mail", false);
 					if (RegKey != null)
 					{
-						string MailFolder = RegKey.GetValue("Store Root").ToString();
+						string MailFolder = RegKey.GetValue("Store Root") as string;
 						RegKey.Close();
 						if (tmpstr.Equals(MailFolder))
 						{
@@ -868,7 +868,7 @@ namespace sync
 					RegKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows Mail", false);
 					if (RegKey != null)
 					{
-						string MailFolder = RegKey.GetValue("Store Root").ToString();
+						string MailFolder = RegKey.GetValue("Store Root") as string;
 						RegKey.Close();
 						if (tmpstr.Equals(MailFolder))
 						{
