@@ -886,12 +886,14 @@ namespace sync
                             case AdvancedOptions.ConflictAction.CopyToSource:
                                 {
                                     n.action = ISyncNode.SyncAction.MoveLeft;
+                                    x = ISyncNode.SyncAction.MoveLeft;
                                     break;
                                 }
 
                             case AdvancedOptions.ConflictAction.CopyToTarget:
                                 {
                                     n.action = ISyncNode.SyncAction.MoveRight;
+                                    x = ISyncNode.SyncAction.MoveRight;
                                     break;
                                 }
 
