@@ -210,10 +210,12 @@ namespace sync
 				AddToLog("");
 				// Each source folder is restored separately into the target subfolder that carries
 				// the matching tree child's display name. A cancel stops before the next folder.
-				// An error in one folder stops recursion in all later folders, but their
-				// connections are still opened and closed.
+				// An error in one folder stops only that folder's recursion; errors of earlier
+				// folders are held aside and merged back.
 				for (i = 0; i < _task.SourceCount & !_cancel; i++)
 				{
+					bool preverrors = _errors;
+					_errors = false;
 					_rightcon = _task[i].GetConnection();
 					var srcName = _tree.childfolders[i].displayname;
 					_leftcon = _task.Target.GetConnection();
@@ -309,6 +311,8 @@ namespace sync
 					{
 						child.action = ISyncNode.SyncAction.Done;
 					}
+
+					_errors = _errors | preverrors;
 
 					AddToLog("");
 					try
@@ -1051,6 +1055,7 @@ namespace sync
 		private void Copy(ref IConnection source, ref IConnection destination, ref ISyncNode file)
 		{
 			var copyFailed = false;
+			var moved = false;
 			// In direct mode, the existing target must be moved aside or deleted before uploading
 			// over it. In safe mode, this step is deferred until the temporary copy has succeeded.
 			if (!_config.SafeCopy && destination.FileExists(ConvertPath(file.rightfullname, destination.DirectorySeperator)))
@@ -1071,6 +1076,7 @@ namespace sync
 
 						// Attempt to rename file
 						destination.Rename(ConvertPath(file.rightfullname, destination.DirectorySeperator), ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator));
+						moved = true;
 					}
 					catch (Exception ex)
 					{
@@ -1102,7 +1108,19 @@ namespace sync
 
 			if (_cancel)
 			{
-				return;
+				// The previous version moved aside above is put back, and the caller logs the
+				// cancelled copy as failed.
+				if (moved)
+				{
+					try
+					{
+						destination.Rename(ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator), ConvertPath(file.rightfullname, destination.DirectorySeperator));
+					}
+					catch (Exception ex)
+					{
+					}
+				}
+				throw new Exception("Copy cancelled");
 			}
 			// Copy the file
 			FileInformation info;
@@ -1132,7 +1150,19 @@ namespace sync
 
 			if (_cancel)
 			{
-				return;
+				// The previous version moved aside above is put back, and the caller logs the
+				// cancelled copy as failed.
+				if (moved)
+				{
+					try
+					{
+						destination.Rename(ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator), ConvertPath(file.rightfullname, destination.DirectorySeperator));
+					}
+					catch (Exception ex)
+					{
+					}
+				}
+				throw new Exception("Copy cancelled");
 			}
 
 			Stream reader;
@@ -1325,8 +1355,8 @@ namespace sync
 			catch (Exception ex)
 			{
 			}
-			// Cleanup depends on the mode. In direct mode with SavePrevious, the partial target is
-			// removed and the saved version is renamed back into place. In safe mode, only the
+			// Cleanup depends on the mode. In direct mode the partial target is removed, and with
+			// SavePrevious the saved version is renamed back into place. In safe mode, only the
 			// temporary file is removed, and the real target was never touched.
 			if (copyFailed | _cancel)
 			{
@@ -1337,6 +1367,16 @@ namespace sync
 					{
 						destination.Delete(ConvertPath(file.rightfullname, destination.DirectorySeperator));
 						destination.Rename(ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator), ConvertPath(file.rightfullname, destination.DirectorySeperator));
+					}
+					catch (Exception ex1)
+					{
+					}
+				}
+				else if (!_config.SafeCopy)
+				{
+					try
+					{
+						destination.Delete(ConvertPath(file.rightfullname, destination.DirectorySeperator));
 					}
 					catch (Exception ex1)
 					{
