@@ -897,6 +897,7 @@ namespace sync
 		private void Copy(ref IConnection source, ref IConnection destination, ref ISyncNode file, bool toleft)
 		{
 			bool error;
+			bool moved = false;
 			string tmpname = "";
 			FileInformation finfo;
 			System.IO.Stream src;
@@ -931,6 +932,7 @@ namespace sync
 								}
 
 								destination.Rename(ConvertPath(file.leftfullname, destination.DirectorySeperator), ConvertPath(_backupdir + file.leftfullname, destination.DirectorySeperator));
+								moved = true;
 							}
 							catch (Exception ex)
 							{
@@ -966,6 +968,7 @@ namespace sync
 								}
 
 								destination.Rename(ConvertPath(file.rightfullname, destination.DirectorySeperator), ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator));
+								moved = true;
 							}
 							catch (Exception ex)
 							{
@@ -993,7 +996,23 @@ namespace sync
 			}
 
 			if (_cancel)
-				return;
+			{
+				// The previous version moved aside above is put back, and the caller logs the
+				// cancelled copy as failed.
+				if (moved)
+				{
+					try
+					{
+						if (toleft)
+							destination.Rename(ConvertPath(_backupdir + file.leftfullname, destination.DirectorySeperator), ConvertPath(file.leftfullname, destination.DirectorySeperator));
+						else
+							destination.Rename(ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator), ConvertPath(file.rightfullname, destination.DirectorySeperator));
+					}
+					catch (Exception ex)
+					{ }
+				}
+				throw (new Exception("Copy cancelled"));
+			}
 
 			if (toleft)
 			{
@@ -1043,7 +1062,23 @@ namespace sync
 			}
 
 			if (_cancel)
-				return;
+			{
+				// The previous version moved aside above is put back, and the caller logs the
+				// cancelled copy as failed.
+				if (moved)
+				{
+					try
+					{
+						if (toleft)
+							destination.Rename(ConvertPath(_backupdir + file.leftfullname, destination.DirectorySeperator), ConvertPath(file.leftfullname, destination.DirectorySeperator));
+						else
+							destination.Rename(ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator), ConvertPath(file.rightfullname, destination.DirectorySeperator));
+					}
+					catch (Exception ex)
+					{ }
+				}
+				throw (new Exception("Copy cancelled"));
+			}
 
 			try
 			{
@@ -1268,6 +1303,15 @@ namespace sync
 								destination.Delete(ConvertPath(file.rightfullname, destination.DirectorySeperator));
 								destination.Rename(ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator), ConvertPath(file.rightfullname, destination.DirectorySeperator));
 							}
+						}
+						catch (Exception ex)
+						{ }
+					}
+					else
+					{
+						try
+						{
+							destination.Delete(ConvertPath(toleft ? file.leftfullname : file.rightfullname, destination.DirectorySeperator));
 						}
 						catch (Exception ex)
 						{ }
