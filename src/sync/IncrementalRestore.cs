@@ -898,7 +898,17 @@ namespace sync
 			}
 			if (_cancel)
 			{
-				return;
+				if (moved)
+				{
+					try
+					{
+						destination.Rename(ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator), ConvertPath(file.rightfullname, destination.DirectorySeperator));
+					}
+					catch (Exception ex)
+					{
+					}
+				}
+				throw new Exception("Copy cancelled");
 			}
 
 			// Get source file stream
@@ -1086,6 +1096,16 @@ namespace sync
 					{
 						destination.Delete(ConvertPath(file.rightfullname, destination.DirectorySeperator));
 						destination.Rename(ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator), ConvertPath(file.rightfullname, destination.DirectorySeperator));
+					}
+					catch (Exception e)
+					{
+					}
+				}
+				else if (!_config.SafeCopy)
+				{
+					try
+					{
+						destination.Delete(ConvertPath(file.rightfullname, destination.DirectorySeperator));
 					}
 					catch (Exception e)
 					{
