@@ -1549,6 +1549,16 @@ namespace sync
                     {
                     }
                 }
+                else if (!_config.SafeCopy)
+                {
+                    try
+                    {
+                        destination.Delete(ConvertPath(toleft ? file.leftfullname : file.rightfullname, destination.DirectorySeperator));
+                    }
+                    catch (Exception ex)
+                    {
+                    }
+                }
                 else if (_config.SafeCopy)
                 {
                     try
