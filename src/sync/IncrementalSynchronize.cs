@@ -946,9 +946,11 @@ namespace sync
                                     break;
                                 case AdvancedOptions.ConflictAction.CopyToSource:
                                     file.action = ISyncNode.SyncAction.MoveLeft;
+                                    action = ISyncNode.SyncAction.MoveLeft;
                                     break;
                                 case AdvancedOptions.ConflictAction.CopyToTarget:
                                     file.action = ISyncNode.SyncAction.MoveRight;
+                                    action = ISyncNode.SyncAction.MoveRight;
                                     break;
                                 case AdvancedOptions.ConflictAction.OverwriteOldest:
                                     {
