@@ -113,6 +113,11 @@ namespace sync.Tests
                 Assert.Equal(State.DeleteRight, StateOf(task, "deleted.txt"));
                 Assert.Equal(State.MoveRight, StateOf(task, "new.txt"));
                 Assert.Equal(2, task.Tree.RightFiles);
+
+                f.Write("more/added.txt", "added", New);
+                task.SourceList.Add(Folders.Local(f.Dir("more")));
+                Assert.True(new BackupAnalyse(ref task).Analyse());
+                Assert.Equal(State.MoveRight, ((SyncNode)task.Tree.childfolders[1].childfiles["added.txt"]).DefaultState);
             }
         }
 

@@ -79,6 +79,28 @@ namespace sync.Tests
         }
 
         [Fact]
+        public void AFileOfOneSourceThatCantBeRestoredLeavesTheNextSourceRestored()
+        {
+            using (Folders f = new Folders())
+            {
+                string left = Damage(f, f.Dir("left")), more = f.Dir("more"), backup = Path.Combine(f.Root, "backup");
+                f.Write("more/c.txt", "charlie", Old);
+                Task task = f.NewTask(TaskInfo.TaskMethod.BackupCopy, left, backup);
+                task.SourceList.Add(Folders.Local(more));
+                Backup(ref task);
+                File.Delete(Path.Combine(left, "a.txt"));
+                f.Dir("left/a.txt");
+                File.Delete(Path.Combine(more, "c.txt"));
+
+                Analyse(ref task);
+                Assert.True(new BackupRestore(ref task, false).Sync(false));
+
+                Assert.Equal("charlie " + Old.ToString("s"), Read(more, "c.txt"));
+                Assert.Equal(TaskInfo.TaskState.CompleteWithErrors, task.Info.State);
+            }
+        }
+
+        [Fact]
         public void AZipRestoreRefusesTheWrongPasswordAndTakesTheRightOne()
         {
             using (Folders f = new Folders())
