@@ -418,17 +418,10 @@ namespace sync
                     }
 
 
-                    try
-                    {
-                        StreamWriter sw = new StreamWriter(fileServerConfigPath());
-                        sw.WriteLine(q);
-                        sw.WriteLine(p);
-                        sw.Close();
-                    }
-                    catch (Exception ex)
-                    {
-                        throw;
-                    }
+                    StreamWriter sw = new StreamWriter(fileServerConfigPath());
+                    sw.WriteLine(q);
+                    sw.WriteLine(p);
+                    sw.Close();
                 }
                 refreshServer();
             }

@@ -39,10 +39,8 @@ namespace sync
             catch (Exception exception)
             {
                 ProjectData.SetProjectError(exception);
-                Exception exception2 = exception;
-                string message = exception2.Message;
                 ProjectData.ClearProjectError();
-                return message;
+                return exception.Message;
             }
         }
 
@@ -71,8 +69,6 @@ namespace sync
             catch (Exception exception)
             {
                 ProjectData.SetProjectError(exception);
-                Exception exception2 = exception;
-                string message = exception2.Message;
                 ProjectData.ClearProjectError();
                 throw;
             }
