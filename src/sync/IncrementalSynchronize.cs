@@ -424,7 +424,7 @@ namespace sync
             }
 
             // Go through every source connection
-            for (int connectionindex = 1 - 1; connectionindex <= _task.SourceCount - 1 & !_cancel; connectionindex += 1)
+            for (int connectionindex = 0; connectionindex <= _task.SourceCount - 1 & !_cancel; connectionindex += 1)
             {
                 // Get current left connection
                 _leftcon = _task[connectionindex].GetConnection();

@@ -272,29 +272,29 @@ namespace sync
 					child = _tree.childfolders[srcName];
 					switch (child.action)
 					{
-						case var @case when @case == ISyncNode.SyncAction.MoveLeft:
+						case ISyncNode.SyncAction.MoveLeft:
 							{
 								child.action = ISyncNode.SyncAction.MoveLeft;
 								break;
 							}
 
-						case var case1 when case1 == ISyncNode.SyncAction.MoveRight:
+						case ISyncNode.SyncAction.MoveRight:
 							{
 								child.action = ISyncNode.SyncAction.MoveRight;
 								break;
 							}
 
-						case var case2 when case2 == ISyncNode.SyncAction.DeleteLeft:
+						case ISyncNode.SyncAction.DeleteLeft:
 							{
 								break;
 							}
 
-						case var case3 when case3 == ISyncNode.SyncAction.DeleteRight:
+						case ISyncNode.SyncAction.DeleteRight:
 							{
 								break;
 							}
 
-						case var case4 when case4 == ISyncNode.SyncAction.Done:
+						case ISyncNode.SyncAction.Done:
 							{
 								break;
 							}
@@ -478,29 +478,29 @@ namespace sync
 			AddToLog("");
 			switch (_tree.action)
 			{
-				case var @case when @case == ISyncNode.SyncAction.MoveLeft:
+				case ISyncNode.SyncAction.MoveLeft:
 					{
 						_tree.action = ISyncNode.SyncAction.MoveLeft;
 						break;
 					}
 
-				case var case1 when case1 == ISyncNode.SyncAction.MoveRight:
+				case ISyncNode.SyncAction.MoveRight:
 					{
 						_tree.action = ISyncNode.SyncAction.MoveRight;
 						break;
 					}
 
-				case var case2 when case2 == ISyncNode.SyncAction.DeleteLeft:
+				case ISyncNode.SyncAction.DeleteLeft:
 					{
 						break;
 					}
 
-				case var case3 when case3 == ISyncNode.SyncAction.DeleteRight:
+				case ISyncNode.SyncAction.DeleteRight:
 					{
 						break;
 					}
 
-				case var case4 when case4 == ISyncNode.SyncAction.Done:
+				case ISyncNode.SyncAction.Done:
 					{
 						break;
 					}
@@ -664,14 +664,14 @@ namespace sync
 				{
 					// Copying to the source side, and deleting from it, are never carried out by a
 					// restore. These actions are only marked Done below.
-					case var @case when @case == ISyncNode.SyncAction.MoveLeft:
+					case ISyncNode.SyncAction.MoveLeft:
 						{
 							break;
 						}
 
 					// The folder is created before recursing, because its child files need a
 					// parent on the target.
-					case var case1 when case1 == ISyncNode.SyncAction.MoveRight:
+					case ISyncNode.SyncAction.MoveRight:
 						{
 							child.action = ISyncNode.SyncAction.MoveRight;
 							try
@@ -696,13 +696,13 @@ namespace sync
 							break;
 						}
 
-					case var case2 when case2 == ISyncNode.SyncAction.DeleteLeft:
+					case ISyncNode.SyncAction.DeleteLeft:
 						{
 							break;
 						}
 
 					// Children are deleted first so the folder is empty when DeleteDir runs.
-					case var case3 when case3 == ISyncNode.SyncAction.DeleteRight:
+					case ISyncNode.SyncAction.DeleteRight:
 						{
 							if (!_cancel)
 							{
@@ -726,7 +726,7 @@ namespace sync
 							break;
 						}
 
-					case var case4 when case4 == ISyncNode.SyncAction.Done:
+					case ISyncNode.SyncAction.Done:
 						{
 							if (!_cancel)
 							{
@@ -822,13 +822,13 @@ namespace sync
 					// Select action
 					switch (file.action)
 					{
-						case var @case when @case == ISyncNode.SyncAction.MoveLeft:
+						case ISyncNode.SyncAction.MoveLeft:
 							{
 								break;
 							}
 
 						// Copy file to target
-						case var case1 when case1 == ISyncNode.SyncAction.MoveRight:
+						case ISyncNode.SyncAction.MoveRight:
 							{
 								file.action = ISyncNode.SyncAction.MoveRight;
 								try
@@ -869,12 +869,12 @@ namespace sync
 								break;
 							}
 
-						case var case2 when case2 == ISyncNode.SyncAction.DeleteLeft:
+						case ISyncNode.SyncAction.DeleteLeft:
 							{
 								break;
 							}
 
-						case var case3 when case3 == ISyncNode.SyncAction.DeleteRight:
+						case ISyncNode.SyncAction.DeleteRight:
 							{
 								try
 								{
