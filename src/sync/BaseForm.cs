@@ -455,7 +455,6 @@ namespace sync
 						}
 						catch (Exception ex)
 						{
-							Exception ex1 = ex;
 						}
 						// On NT major version 5 the shutdown command is used directly, with zero
 						// delay.

@@ -273,8 +273,7 @@ namespace sync
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    var ex1 = ex;
-                    AddToLog("Opened right connection failed: " + ex1.Message);
+                    AddToLog("Opened right connection failed: " + ex.Message);
                     _errors = true;
                     _lostconnection = true;
                     ProjectData.ClearProjectError();
@@ -322,8 +321,7 @@ namespace sync
                     catch (Exception ex)
                     {
                         ProjectData.SetProjectError(ex);
-                        var ex1 = ex;
-                        AddToLog("Opened left connection failed: " + ex1.Message);
+                        AddToLog("Opened left connection failed: " + ex.Message);
                         _errors = true;
                         _lostconnection = true;
                         ProjectData.ClearProjectError();
@@ -384,8 +382,7 @@ namespace sync
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex1 = ex;
-                AddToLog("Closed right connection failed: " + ex1.Message);
+                AddToLog("Closed right connection failed: " + ex.Message);
                 ProjectData.ClearProjectError();
             }
 
@@ -402,8 +399,7 @@ namespace sync
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    var ex1 = ex;
-                    AddToLog("Closed left connection failed: " + ex1.Message);
+                    AddToLog("Closed left connection failed: " + ex.Message);
                     ProjectData.ClearProjectError();
                 }
             }
@@ -486,8 +482,7 @@ namespace sync
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    var ex1 = ex;
-                    AddToLog("Opened left connection failed: " + ex1.Message);
+                    AddToLog("Opened left connection failed: " + ex.Message);
                     _errors = true;
                     _lostconnection = true;
                     ProjectData.ClearProjectError();
@@ -506,8 +501,7 @@ namespace sync
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    var ex1 = ex;
-                    AddToLog("Opened right connection failed: " + ex1.Message);
+                    AddToLog("Opened right connection failed: " + ex.Message);
                     _errors = true;
                     _lostconnection = true;
                     ProjectData.ClearProjectError();
@@ -559,8 +553,7 @@ namespace sync
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex1 = ex;
-                AddToLog("Closed right connection failed: " + ex1.Message);
+                AddToLog("Closed right connection failed: " + ex.Message);
                 ProjectData.ClearProjectError();
             }
 
@@ -575,8 +568,7 @@ namespace sync
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex1 = ex;
-                AddToLog("Closed left connection failed: " + ex1.Message);
+                AddToLog("Closed left connection failed: " + ex.Message);
                 ProjectData.ClearProjectError();
             }
 
@@ -649,7 +641,6 @@ namespace sync
                     catch (Exception ex)
                     {
                         ProjectData.SetProjectError(ex);
-                        var ex1 = ex;
                         ProjectData.ClearProjectError();
                     }
 
@@ -679,7 +670,6 @@ namespace sync
                     catch (Exception ex)
                     {
                         ProjectData.SetProjectError(ex);
-                        var ex1 = ex;
                         ProjectData.ClearProjectError();
                     }
                 }
@@ -733,8 +723,7 @@ namespace sync
                             catch (Exception ex)
                             {
                                 ProjectData.SetProjectError(ex);
-                                var ex1 = ex;
-                                AddToLog("[Copy to Source] [FAILED] " + n.leftfullname + " : " + ex1.Message);
+                                AddToLog("[Copy to Source] [FAILED] " + n.leftfullname + " : " + ex.Message);
                                 _errors = true;
                                 ProjectData.ClearProjectError();
                             }
@@ -763,8 +752,7 @@ namespace sync
                             catch (Exception ex)
                             {
                                 ProjectData.SetProjectError(ex);
-                                var ex1 = ex;
-                                AddToLog("[Copy to Target] [FAILED] " + n.rightfullname + " : " + ex1.Message);
+                                AddToLog("[Copy to Target] [FAILED] " + n.rightfullname + " : " + ex.Message);
                                 _errors = true;
                                 ProjectData.ClearProjectError();
                             }
@@ -792,8 +780,7 @@ namespace sync
                             catch (Exception ex)
                             {
                                 ProjectData.SetProjectError(ex);
-                                var ex1 = ex;
-                                AddToLog("[Delete from Source] [FAILED] " + n.leftfullname + " : " + ex1.Message);
+                                AddToLog("[Delete from Source] [FAILED] " + n.leftfullname + " : " + ex.Message);
                                 _errors = true;
                                 ProjectData.ClearProjectError();
                             }
@@ -822,8 +809,7 @@ namespace sync
                             catch (Exception ex)
                             {
                                 ProjectData.SetProjectError(ex);
-                                var ex1 = ex;
-                                AddToLog("[Delete from Target] [FAILED] " + n.rightfullname + " : " + ex1.Message);
+                                AddToLog("[Delete from Target] [FAILED] " + n.rightfullname + " : " + ex.Message);
                                 _errors = true;
                                 ProjectData.ClearProjectError();
                             }
@@ -937,7 +923,6 @@ namespace sync
                                 catch (Exception ex)
                                 {
                                     ProjectData.SetProjectError(ex);
-                                    var ex1 = ex;
                                     try
                                     {
                                         IConnection con;
@@ -993,7 +978,6 @@ namespace sync
                                 catch (Exception ex)
                                 {
                                     ProjectData.SetProjectError(ex);
-                                    var ex1 = ex;
                                     try
                                     {
                                         IConnection ctmp;
@@ -1040,8 +1024,7 @@ namespace sync
                                 catch (Exception ex)
                                 {
                                     ProjectData.SetProjectError(ex);
-                                    var ex1 = ex;
-                                    AddToLog("[Delete from Source] [FAILED] " + n.leftfullname + " : " + ex1.Message);
+                                    AddToLog("[Delete from Source] [FAILED] " + n.leftfullname + " : " + ex.Message);
                                     _errors = true;
                                     ProjectData.ClearProjectError();
                                 }
@@ -1065,8 +1048,7 @@ namespace sync
                                 catch (Exception ex)
                                 {
                                     ProjectData.SetProjectError(ex);
-                                    var ex1 = ex;
-                                    AddToLog("[Delete from Target] [FAILED] " + n.rightfullname + " : " + ex1.Message);
+                                    AddToLog("[Delete from Target] [FAILED] " + n.rightfullname + " : " + ex.Message);
                                     _errors = true;
                                     ProjectData.ClearProjectError();
                                 }
@@ -1142,7 +1124,6 @@ namespace sync
                     catch (Exception ex)
                     {
                         ProjectData.SetProjectError(ex);
-                        var ex1 = ex;
                         if (Reconnect(ref con))
                         {
                             con.Rename(ConvertPath(file.leftfullname, con.DirectorySeperator), ConvertPath(_backupdir + file.leftfullname, con.DirectorySeperator));
@@ -1164,7 +1145,6 @@ namespace sync
                     catch (Exception ex)
                     {
                         ProjectData.SetProjectError(ex);
-                        var ex1 = ex;
                         if (Reconnect(ref con))
                         {
                             con.Delete(ConvertPath(file.leftfullname, con.DirectorySeperator));
@@ -1220,7 +1200,6 @@ namespace sync
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    var ex1 = ex;
                     if (Reconnect(ref con))
                     {
                         con.CreateDirectory(t + p[i]);
@@ -1274,7 +1253,6 @@ namespace sync
                     catch (Exception ex)
                     {
                         ProjectData.SetProjectError(ex);
-                        var ex1 = ex;
                         error = true;
                         ProjectData.ClearProjectError();
                     }
@@ -1290,7 +1268,6 @@ namespace sync
                     catch (Exception ex)
                     {
                         ProjectData.SetProjectError(ex);
-                        var ex1 = ex;
                         ProjectData.ClearProjectError();
                     }
                 }
@@ -1317,7 +1294,6 @@ namespace sync
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    var ex1 = ex;
                     // Without SafeCopy, the backup is renamed back to its original name so that
                     // the file reappears before the error is raised.
                     if (_config.SafeCopy == false)
@@ -1349,7 +1325,6 @@ namespace sync
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    var ex1 = ex;
                     throw new Exception("Error getting source file details");
                 }
             }
@@ -1368,7 +1343,6 @@ namespace sync
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    var ex1 = ex;
                     throw new Exception("Error getting source file stream");
                 }
             }
@@ -1447,7 +1421,6 @@ namespace sync
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    var ex1 = ex;
                     if (Reconnect(ref con))
                     {
                         con.DeleteDirectory(ConvertPath(file.leftfullname, con.DirectorySeperator));
@@ -1471,7 +1444,6 @@ namespace sync
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    var ex1 = ex;
                     if (Reconnect(ref con))
                     {
                         con.DeleteDirectory(ConvertPath(file.rightfullname, con.DirectorySeperator));
@@ -1505,7 +1477,6 @@ namespace sync
                     catch (Exception ex)
                     {
                         ProjectData.SetProjectError(ex);
-                        var ex1 = ex;
                         if (Reconnect(ref con))
                         {
                             con.CreateDirectory(ConvertPath(file.leftfullname, con.DirectorySeperator));
@@ -1532,7 +1503,6 @@ namespace sync
                     catch (Exception ex)
                     {
                         ProjectData.SetProjectError(ex);
-                        var ex1 = ex;
                         if (Reconnect(ref con))
                         {
                             con.CreateDirectory(ConvertPath(file.rightfullname, con.DirectorySeperator));
