@@ -29,37 +29,37 @@ namespace sync
         {
             SyncNode curnode;
             curnode = node;
-            int num = 0;
-            int num2 = 0;
-            int num3;
-            num3 = checked(curnode.childfiles.Count + curnode.childfolders.Count);
-            foreach (SyncNode node2 in curnode.childfiles)
+            int equal = 0;
+            int skipped = 0;
+            int children;
+            children = checked(curnode.childfiles.Count + curnode.childfolders.Count);
+            foreach (SyncNode file in curnode.childfiles)
             {
-                if (node2.DefaultState == ISyncNode.SyncState.Equal)
+                if (file.DefaultState == ISyncNode.SyncState.Equal)
                 {
-                    num = checked(num + 1);
+                    equal = checked(equal + 1);
                 }
-                else if (node2.DefaultState == ISyncNode.SyncState.Skip)
+                else if (file.DefaultState == ISyncNode.SyncState.Skip)
                 {
-                    num2 = checked(num2 + 1);
+                    skipped = checked(skipped + 1);
                 }
             }
-            foreach (SyncNode node3 in curnode.childfolders)
+            foreach (SyncNode folder in curnode.childfolders)
             {
-                if (node3.DefaultState == ISyncNode.SyncState.Equal)
+                if (folder.DefaultState == ISyncNode.SyncState.Equal)
                 {
-                    num = checked(num + 1);
+                    equal = checked(equal + 1);
                 }
-                else if (node3.DefaultState == ISyncNode.SyncState.Skip)
+                else if (folder.DefaultState == ISyncNode.SyncState.Skip)
                 {
-                    num2 = checked(num2 + 1);
+                    skipped = checked(skipped + 1);
                 }
             }
-            if (num == num3)
+            if (equal == children)
             {
                 curnode.DefaultState = ISyncNode.SyncState.Equal;
             }
-            else if (checked(num + num2) == num3)
+            else if (checked(equal + skipped) == children)
             {
                 curnode.DefaultState = ISyncNode.SyncState.Skip;
             }
@@ -77,14 +77,14 @@ namespace sync
             if (curnode.IsFolder)
             {
                 this._filter.SetSkip(ref node, leftskip, rightskip);
-                foreach (SyncNode node2 in curnode.childfiles)
+                foreach (SyncNode file in curnode.childfiles)
                 {
-                    SyncNode child = node2;
+                    SyncNode child = file;
                     this.Compare(ref child, curnode.leftskip, curnode.rightskip);
                 }
-                foreach (SyncNode node3 in curnode.childfolders)
+                foreach (SyncNode folder in curnode.childfolders)
                 {
-                    SyncNode child = node3;
+                    SyncNode child = folder;
                     this.Compare(ref child, curnode.leftskip, curnode.rightskip);
                 }
                 if (curnode.leftskip && curnode.rightskip)
@@ -112,36 +112,36 @@ namespace sync
                 }
                 else
                 {
-                    int num = 0;
-                    int num2 = checked(curnode.childfiles.Count + curnode.childfolders.Count);
-                    int num3 = 0;
-                    foreach (SyncNode node2 in curnode.childfiles)
+                    int equal = 0;
+                    int children = checked(curnode.childfiles.Count + curnode.childfolders.Count);
+                    int skipped = 0;
+                    foreach (SyncNode file in curnode.childfiles)
                     {
-                        if (node2.DefaultState == ISyncNode.SyncState.Equal)
+                        if (file.DefaultState == ISyncNode.SyncState.Equal)
                         {
-                            num = checked(num + 1);
+                            equal = checked(equal + 1);
                         }
-                        else if (node2.DefaultState == ISyncNode.SyncState.Skip)
+                        else if (file.DefaultState == ISyncNode.SyncState.Skip)
                         {
-                            num3 = checked(num3 + 1);
+                            skipped = checked(skipped + 1);
                         }
                     }
-                    foreach (SyncNode node3 in curnode.childfolders)
+                    foreach (SyncNode folder in curnode.childfolders)
                     {
-                        if (node3.DefaultState == ISyncNode.SyncState.Equal)
+                        if (folder.DefaultState == ISyncNode.SyncState.Equal)
                         {
-                            num = checked(num + 1);
+                            equal = checked(equal + 1);
                         }
-                        else if (node3.DefaultState == ISyncNode.SyncState.Skip)
+                        else if (folder.DefaultState == ISyncNode.SyncState.Skip)
                         {
-                            num3 = checked(num3 + 1);
+                            skipped = checked(skipped + 1);
                         }
                     }
-                    if (num == num2)
+                    if (equal == children)
                     {
                         curnode.DefaultState = ISyncNode.SyncState.Equal;
                     }
-                    else if (checked(num + num3) == num2 || curnode.rightskip)
+                    else if (checked(equal + skipped) == children || curnode.rightskip)
                     {
                         curnode.DefaultState = ISyncNode.SyncState.Skip;
                     }

@@ -29,50 +29,50 @@ namespace sync
         {
             SyncNode curnode;
             curnode = node;
-            int num = 0;
-            int num2 = 0;
-            int num3 = 0;
-            int num4;
-            num4 = checked(curnode.childfiles.Count + curnode.childfolders.Count);
-            foreach (SyncNode node2 in curnode.childfiles)
+            int equal = 0;
+            int skipped = 0;
+            int conflicts = 0;
+            int children;
+            children = checked(curnode.childfiles.Count + curnode.childfolders.Count);
+            foreach (SyncNode file in curnode.childfiles)
             {
-                if (node2.DefaultState == ISyncNode.SyncState.Conflict)
+                if (file.DefaultState == ISyncNode.SyncState.Conflict)
                 {
-                    num3 = checked(num3 + 1);
+                    conflicts = checked(conflicts + 1);
                 }
-                else if (node2.DefaultState == ISyncNode.SyncState.Equal)
+                else if (file.DefaultState == ISyncNode.SyncState.Equal)
                 {
-                    num = checked(num + 1);
+                    equal = checked(equal + 1);
                 }
-                else if (node2.DefaultState == ISyncNode.SyncState.Skip)
+                else if (file.DefaultState == ISyncNode.SyncState.Skip)
                 {
-                    num2 = checked(num2 + 1);
+                    skipped = checked(skipped + 1);
                 }
             }
-            foreach (SyncNode node3 in curnode.childfolders)
+            foreach (SyncNode folder in curnode.childfolders)
             {
-                if (node3.DefaultState == ISyncNode.SyncState.Conflict)
+                if (folder.DefaultState == ISyncNode.SyncState.Conflict)
                 {
-                    num3 = checked(num3 + 1);
+                    conflicts = checked(conflicts + 1);
                 }
-                else if (node3.DefaultState == ISyncNode.SyncState.Equal)
+                else if (folder.DefaultState == ISyncNode.SyncState.Equal)
                 {
-                    num = checked(num + 1);
+                    equal = checked(equal + 1);
                 }
-                else if (node3.DefaultState == ISyncNode.SyncState.Skip)
+                else if (folder.DefaultState == ISyncNode.SyncState.Skip)
                 {
-                    num2 = checked(num2 + 1);
+                    skipped = checked(skipped + 1);
                 }
             }
-            if (num == num4)
+            if (equal == children)
             {
                 curnode.DefaultState = ISyncNode.SyncState.Equal;
             }
-            else if (checked(num2 + num) == num4)
+            else if (checked(skipped + equal) == children)
             {
                 curnode.DefaultState = ISyncNode.SyncState.Skip;
             }
-            else if (num3 > 0)
+            else if (conflicts > 0)
             {
                 curnode.DefaultState = ISyncNode.SyncState.Conflict;
             }
@@ -90,14 +90,14 @@ namespace sync
             if (curnode.IsFolder)
             {
                 this._filter.SetSkip(ref node, leftskip, rightskip);
-                foreach (SyncNode node2 in curnode.childfiles)
+                foreach (SyncNode file in curnode.childfiles)
                 {
-                    SyncNode child = node2;
+                    SyncNode child = file;
                     this.Compare(ref child, curnode.leftskip, curnode.rightskip);
                 }
-                foreach (SyncNode node3 in curnode.childfolders)
+                foreach (SyncNode folder in curnode.childfolders)
                 {
-                    SyncNode child = node3;
+                    SyncNode child = folder;
                     this.Compare(ref child, curnode.leftskip, curnode.rightskip);
                 }
                 if (curnode.leftskip && curnode.rightskip)
@@ -118,49 +118,49 @@ namespace sync
                 }
                 else
                 {
-                    int num = 0;
-                    int num2 = 0;
-                    int num3 = 0;
-                    int num4 = checked(curnode.childfiles.Count + curnode.childfolders.Count);
-                    foreach (SyncNode node2 in curnode.childfiles)
+                    int equal = 0;
+                    int skipped = 0;
+                    int conflicts = 0;
+                    int children = checked(curnode.childfiles.Count + curnode.childfolders.Count);
+                    foreach (SyncNode file in curnode.childfiles)
                     {
-                        if (node2.DefaultState == ISyncNode.SyncState.Conflict)
+                        if (file.DefaultState == ISyncNode.SyncState.Conflict)
                         {
-                            num3 = checked(num3 + 1);
+                            conflicts = checked(conflicts + 1);
                         }
-                        else if (node2.DefaultState == ISyncNode.SyncState.Equal)
+                        else if (file.DefaultState == ISyncNode.SyncState.Equal)
                         {
-                            num = checked(num + 1);
+                            equal = checked(equal + 1);
                         }
-                        else if (node2.DefaultState == ISyncNode.SyncState.Skip)
+                        else if (file.DefaultState == ISyncNode.SyncState.Skip)
                         {
-                            num2 = checked(num2 + 1);
+                            skipped = checked(skipped + 1);
                         }
                     }
-                    foreach (SyncNode node3 in curnode.childfolders)
+                    foreach (SyncNode folder in curnode.childfolders)
                     {
-                        if (node3.DefaultState == ISyncNode.SyncState.Conflict)
+                        if (folder.DefaultState == ISyncNode.SyncState.Conflict)
                         {
-                            num3 = checked(num3 + 1);
+                            conflicts = checked(conflicts + 1);
                         }
-                        else if (node3.DefaultState == ISyncNode.SyncState.Equal)
+                        else if (folder.DefaultState == ISyncNode.SyncState.Equal)
                         {
-                            num = checked(num + 1);
+                            equal = checked(equal + 1);
                         }
-                        else if (node3.DefaultState == ISyncNode.SyncState.Skip)
+                        else if (folder.DefaultState == ISyncNode.SyncState.Skip)
                         {
-                            num2 = checked(num2 + 1);
+                            skipped = checked(skipped + 1);
                         }
                     }
-                    if (num == num4)
+                    if (equal == children)
                     {
                         curnode.DefaultState = ISyncNode.SyncState.Equal;
                     }
-                    else if (checked(num2 + num) == num4)
+                    else if (checked(skipped + equal) == children)
                     {
                         curnode.DefaultState = ISyncNode.SyncState.Skip;
                     }
-                    else if (num3 > 0)
+                    else if (conflicts > 0)
                     {
                         curnode.DefaultState = ISyncNode.SyncState.Conflict;
                     }

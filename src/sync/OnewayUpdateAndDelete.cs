@@ -36,14 +36,14 @@ namespace sync
         {
             SyncNode curnode = node;
             this._filter.SetSkip(ref node, leftskip, rightskip);
-            foreach (SyncNode node2 in curnode.childfiles)
+            foreach (SyncNode file in curnode.childfiles)
             {
-                SyncNode child = node2;
+                SyncNode child = file;
                 this.Compare(ref child, curnode.leftskip, curnode.rightskip);
             }
-            foreach (SyncNode node3 in curnode.childfolders)
+            foreach (SyncNode folder in curnode.childfolders)
             {
-                SyncNode child = node3;
+                SyncNode child = folder;
                 this.Compare(ref child, curnode.leftskip, curnode.rightskip);
             }
             ISyncNode.SyncState state;
