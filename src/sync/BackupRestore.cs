@@ -894,6 +894,24 @@ namespace sync
 			}
 		}
 
+		/// <summary>
+		/// Puts back the previous version that Copy moved aside, then fails the copy so the
+		/// caller logs it as failed.
+		/// </summary>
+		private void CancelCopy(IConnection destination, string fullname, bool moved)
+		{
+			if (moved)
+			{
+				try
+				{
+					destination.Rename(ConvertPath(_backupdir + fullname, destination.DirectorySeperator), ConvertPath(fullname, destination.DirectorySeperator));
+				}
+				catch (Exception ex)
+				{ }
+			}
+			throw (new Exception("Copy cancelled"));
+		}
+
 		private void Copy(ref IConnection source, ref IConnection destination, ref ISyncNode file, bool toleft)
 		{
 			bool error;
@@ -996,23 +1014,7 @@ namespace sync
 			}
 
 			if (_cancel)
-			{
-				// The previous version moved aside above is put back, and the caller logs the
-				// cancelled copy as failed.
-				if (moved)
-				{
-					try
-					{
-						if (toleft)
-							destination.Rename(ConvertPath(_backupdir + file.leftfullname, destination.DirectorySeperator), ConvertPath(file.leftfullname, destination.DirectorySeperator));
-						else
-							destination.Rename(ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator), ConvertPath(file.rightfullname, destination.DirectorySeperator));
-					}
-					catch (Exception ex)
-					{ }
-				}
-				throw (new Exception("Copy cancelled"));
-			}
+				CancelCopy(destination, toleft ? file.leftfullname : file.rightfullname, moved);
 
 			if (toleft)
 			{
@@ -1062,23 +1064,7 @@ namespace sync
 			}
 
 			if (_cancel)
-			{
-				// The previous version moved aside above is put back, and the caller logs the
-				// cancelled copy as failed.
-				if (moved)
-				{
-					try
-					{
-						if (toleft)
-							destination.Rename(ConvertPath(_backupdir + file.leftfullname, destination.DirectorySeperator), ConvertPath(file.leftfullname, destination.DirectorySeperator));
-						else
-							destination.Rename(ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator), ConvertPath(file.rightfullname, destination.DirectorySeperator));
-					}
-					catch (Exception ex)
-					{ }
-				}
-				throw (new Exception("Copy cancelled"));
-			}
+				CancelCopy(destination, toleft ? file.leftfullname : file.rightfullname, moved);
 
 			try
 			{

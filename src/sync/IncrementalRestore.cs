@@ -811,6 +811,25 @@ namespace sync
 		}
 
 		/// <summary>
+		/// Puts back the previous version that Copy moved aside, then fails the copy so the
+		/// caller logs it as failed.
+		/// </summary>
+		private void CancelCopy(IConnection destination, string fullname, bool moved)
+		{
+			if (moved)
+			{
+				try
+				{
+					destination.Rename(ConvertPath(_backupdir + fullname, destination.DirectorySeperator), ConvertPath(fullname, destination.DirectorySeperator));
+				}
+				catch (Exception ex)
+				{
+				}
+			}
+			throw new Exception("Copy cancelled");
+		}
+
+		/// <summary>
 		/// Without SafeCopy the existing target is moved aside or deleted before writing, and the
 		/// rollback steps try to put it back. With SafeCopy the data goes to a random temp name in
 		/// the same folder and replaces the target only after a full copy.
@@ -861,18 +880,7 @@ namespace sync
 			}
 			if (_cancel)
 			{
-				// Rollback changes if necessary
-				if (moved)
-				{
-					try
-					{
-						destination.Rename(ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator), ConvertPath(file.rightfullname, destination.DirectorySeperator));
-					}
-					catch (Exception ex)
-					{
-					}
-				}
-				throw new Exception("Copy cancelled");
+				CancelCopy(destination, file.rightfullname, moved);
 			}
 
 			// Get source file details
@@ -898,17 +906,7 @@ namespace sync
 			}
 			if (_cancel)
 			{
-				if (moved)
-				{
-					try
-					{
-						destination.Rename(ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator), ConvertPath(file.rightfullname, destination.DirectorySeperator));
-					}
-					catch (Exception ex)
-					{
-					}
-				}
-				throw new Exception("Copy cancelled");
+				CancelCopy(destination, file.rightfullname, moved);
 			}
 
 			// Get source file stream

@@ -1047,6 +1047,25 @@ namespace sync
 		}
 
 		/// <summary>
+		/// Puts back the previous version that Copy moved aside, then fails the copy so the
+		/// caller logs it as failed.
+		/// </summary>
+		private void CancelCopy(IConnection destination, string fullname, bool moved)
+		{
+			if (moved)
+			{
+				try
+				{
+					destination.Rename(ConvertPath(_backupdir + fullname, destination.DirectorySeperator), ConvertPath(fullname, destination.DirectorySeperator));
+				}
+				catch (Exception ex)
+				{
+				}
+			}
+			throw new Exception("Copy cancelled");
+		}
+
+		/// <summary>
 		/// Copy file from source to destination, optionally saving the previous version and using the safe copy option.
 		/// </summary>
 		/// <param name="source">File database to copy from</param>
@@ -1108,19 +1127,7 @@ namespace sync
 
 			if (_cancel)
 			{
-				// The previous version moved aside above is put back, and the caller logs the
-				// cancelled copy as failed.
-				if (moved)
-				{
-					try
-					{
-						destination.Rename(ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator), ConvertPath(file.rightfullname, destination.DirectorySeperator));
-					}
-					catch (Exception ex)
-					{
-					}
-				}
-				throw new Exception("Copy cancelled");
+				CancelCopy(destination, file.rightfullname, moved);
 			}
 			// Copy the file
 			FileInformation info;
@@ -1150,19 +1157,7 @@ namespace sync
 
 			if (_cancel)
 			{
-				// The previous version moved aside above is put back, and the caller logs the
-				// cancelled copy as failed.
-				if (moved)
-				{
-					try
-					{
-						destination.Rename(ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator), ConvertPath(file.rightfullname, destination.DirectorySeperator));
-					}
-					catch (Exception ex)
-					{
-					}
-				}
-				throw new Exception("Copy cancelled");
+				CancelCopy(destination, file.rightfullname, moved);
 			}
 
 			Stream reader;
