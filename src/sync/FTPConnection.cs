@@ -193,7 +193,7 @@ namespace sync
             {
                 string stripped = file.TrimEnd(Convert.ToChar(DirectorySeperator));
                 int lastslash = stripped.LastIndexOf(DirectorySeperator);
-                directory = lastslash > 0 ? stripped.Substring(0, lastslash + 1) : "";
+                directory = lastslash >= 0 ? stripped.Substring(0, lastslash + 1) : "";
                 file = stripped.Substring(lastslash + 1);
             }
             else if (file.Contains(DirectorySeperator))

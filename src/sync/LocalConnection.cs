@@ -342,14 +342,13 @@ namespace sync
         {
 
             // Splits a path given in file into directory and name. "\a\b.txt" gives "\a\" and
-            // "b.txt". "\b.txt" has its slash at index 0 and so keeps directory "", which means
-            // the current directory. A trailing separator is trimmed first, so "\a\dir\" gives
-            // "dir".
+            // "b.txt". "\b.txt" has its slash at index 0 and gives directory "\", the root. A
+            // trailing separator is trimmed first, so "\a\dir\" gives "dir".
             if (file.Contains(DirectorySeperator) && (directory == ""))
             {
                 string strippedfile = file.TrimEnd(Convert.ToChar(DirectorySeperator));
                 int lastslash = strippedfile.LastIndexOf(DirectorySeperator);
-                if (lastslash > 0)
+                if (lastslash >= 0)
                 {
                     directory = strippedfile.Substring(0, lastslash + 1);
                 }
@@ -912,7 +911,7 @@ namespace sync
 
                 string strippedfile = file.TrimEnd(Convert.ToChar(DirectorySeperator));
                 int lastslash = strippedfile.LastIndexOf(DirectorySeperator);
-                if (lastslash > 0)
+                if (lastslash >= 0)
                 {
                     directory = strippedfile.Substring(0, lastslash + 1);
                 }

@@ -165,7 +165,7 @@ namespace sync {
             if (file.Contains(DirectorySeperator) && directory == "") {
                 string directory2 = file.TrimEnd(Conversions.ToChar(DirectorySeperator));
                 int idx = directory2.LastIndexOf(DirectorySeperator);
-                if (idx > 0)
+                if (idx >= 0)
                     directory = directory2.Substring(0, idx+1);
                 else
                     directory = "";
@@ -534,6 +534,21 @@ namespace sync {
             }
         }
 
+        /// <summary>
+        /// Lets the state entry name only the types a BackupState is made of, so an archive
+        /// written elsewhere can't have other objects built when it is read.
+        /// </summary>
+        private class StateBinder : System.Runtime.Serialization.SerializationBinder {
+            private static readonly System.Type[] _types = { typeof(BackupState), typeof(Dictionary<string, BackupState>), typeof(KeyValuePair<string, BackupState>), typeof(KeyValuePair<string, BackupState>[]), EqualityComparer<string>.Default.GetType() };
+
+            public override System.Type BindToType(string assemblyName, string typeName) {
+                System.Type type = System.Type.GetType(typeName + ", " + assemblyName);
+                if (Array.IndexOf(_types, type) < 0)
+                    throw new System.Runtime.Serialization.SerializationException("The backup state holds an unexpected type: " + typeName);
+                return type;
+            }
+        }
+
         public BackupState GetBackupState() {
             bool wasnotconnected = !Connected; 
             if (wasnotconnected)
@@ -543,6 +558,7 @@ namespace sync {
             if (file != null) {
                 Stream filestream = archive.GetInputStream(file);
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter serializer = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                serializer.Binder = new StateBinder();
                 state = (BackupState)serializer.Deserialize(filestream);
                 filestream.Close();
             }
