@@ -357,43 +357,29 @@ public class ControlChannel
 	public string MLST(string path = "")
 	{
 		try {
-			Type(TransferMode.Ascii);
-
-			FtpDataStream dstream = GetPassiveDataStream();
-
 			if (path == "")
 				FtpCommand("MLST");
 			else
 				FtpCommand("MLST " + path);
 
-			// 425 - Unable to install data connection
-			// 250 - Requested file action okay, completed
+			// MLST answers on the control connection, with no data connection:
+			// 250 - Requested file action okay, completed; the facts line stands between the
+			//       reply's first and last line, after a space
 			// 550 - Requested action not taken; FTP operation failed
-			// 125 - Data connected already; Transfer starting
-			// 150 - File opening; Just about to transfer
-			if (_lastResponse.Code != 125 && _lastResponse.Code != 150)
+			if (_lastResponse.Code != 250)
 				throw new FTPException("Error when listing server directory.", _lastResponse);
 
-			System.IO.StreamReader reader = new System.IO.StreamReader(dstream, System.Text.Encoding.Default);
-			string line = null;
+			string[] lines = _lastResponse.Message.Split(new string[] { "\r\n" }, StringSplitOptions.None);
 			string value = null;
 
 			// One line is expected here: a second line throws, and no lines at all returns null.
-			while (((line = reader.ReadLine()) != null)) {
+			for (int i = 1; i < lines.Length - 1; i++) {
 				if (value == null) {
-					value = line;
+					value = lines[i].TrimStart(' ');
 				} else {
 					throw new FTPException("Unexpected responce", _lastResponse);
 				}
 			}
-
-			reader.Close();
-
-			// 226 Closing data connection
-			// 250 Requested file action okay, completed
-			// 550 - Requested action not taken; FTP operation failed
-			if (_lastResponse.Code != 226)
-				throw new FTPException("Error when listing server directory.", _lastResponse);
 
 			return value;
 		} catch (System.IO.IOException ex) {

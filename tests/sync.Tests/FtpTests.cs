@@ -107,6 +107,29 @@ namespace sync.Tests
         }
 
         [Fact]
+        public void MlstGivesTheFactsOfOneFile()
+        {
+            string name = "mlst-" + Guid.NewGuid().ToString("N") + ".txt";
+            File.WriteAllText(FtpServer.Home + "/" + name, "alpha");
+            try
+            {
+                FTPSession.ControlChannel channel = new FTPSession.ControlChannel("127.0.0.1", FtpServer.Port, FtpServer.User, FtpServer.Password);
+                channel.Connect();
+                channel.Login();
+                string facts = channel.MLST("/" + name);
+                channel.Close();
+
+                Assert.Contains("type=file;", facts);
+                Assert.Contains("size=5;", facts);
+                Assert.EndsWith(name, facts);
+            }
+            finally
+            {
+                File.Delete(FtpServer.Home + "/" + name);
+            }
+        }
+
+        [Fact]
         public void AWrongPasswordIsALoginError()
         {
             IConnection connection = Ftp(IConnection.ConnectionType.FTP, "/", "not the password").GetConnection();
