@@ -642,7 +642,7 @@ namespace sync
 									// The original exception message is logged, not the one from
 									// the retry.
 									AddToLog("[Copy to Source] [FAILED] " + file.leftfullname + " : " + ex.Message);
-									_errors = true;
+									_errors = _errors | !_cancel;
 									file.synced = false;
 								}
 							}
@@ -672,7 +672,7 @@ namespace sync
 								catch (Exception ex1)
 								{
 									AddToLog("[Copy to Target] [FAILED] " + file.rightfullname + " : " + ex.Message);
-									_errors = true;
+									_errors = _errors | !_cancel;
 									file.synced = false;
 								}
 							}
@@ -1197,10 +1197,9 @@ namespace sync
 				}
 				catch (Exception ex)
 				{ }
-				// A cancel returns quietly instead of throwing, so the caller logs it as OK and
-				// marks the file synced.
+				// A cancel is raised too, so the caller logs the file as failed, not as copied.
 				if (_cancel)
-					return;
+					throw (new Exception("Copy cancelled"));
 
 				throw (new Exception("Error getting target file stream"));
 			}
@@ -1240,13 +1239,17 @@ namespace sync
 				dst.Flush();
 			}
 			catch (Exception ex)
-			{ }
+			{
+				error = true;
+			}
 			try
 			{
 				dst.Close();
 			}
 			catch (Exception ex)
-			{ }
+			{
+				error = true;
+			}
 			try
 			{
 				src.Close();
@@ -1259,7 +1262,9 @@ namespace sync
 				destination.endUpload();
 			}
 			catch (Exception ex)
-			{ }
+			{
+				error = true;
+			}
 			try
 			{
 				source.endDownload();
@@ -1320,7 +1325,7 @@ namespace sync
 				}
 
 				if (_cancel)
-					return;
+					throw (new Exception("Copy cancelled"));
 
 				throw (new Exception("Error during copy process"));
 			}

@@ -18,7 +18,9 @@ namespace sync
 
         public BackupState(ref ISyncNode node, int index)
         {
-            _name = node.leftfilename;
+            // A source's folder in a task of several sources shows as "(i) name", the name its
+            // state is looked up by; every other node shows its own name.
+            _name = node.displayname;
             _index = index;
         }
 

@@ -8,7 +8,8 @@ namespace sync
     /// <summary>
     /// Runs a backup task in which every node action is carried out through two connections: left
     /// is the source and right is the target. It keeps the run statistics and a log text, and
-    /// _errors, once set, stays set for the whole run.
+    /// _errors, once set, stays set for the whole run; an error in one source doesn't skip the
+    /// next.
     /// </summary>
     public class BackupSynchronize : ISynchronize
     {
@@ -116,6 +117,8 @@ namespace sync
 
             for (int i = 0; i < _task.SourceCount && !_cancel; i++)
             {
+                bool preverrors = _errors;
+                _errors = false;
                 _leftcon = _task[i].GetConnection();
 
                 // Shadow copies are set up only for local sources, since only a LocalConnection
@@ -155,9 +158,8 @@ namespace sync
                     }
                 }
 
-                // Once _errors is set it is never reset inside the loop, so after one source fails
-                // to open, the remaining sources are skipped and only their connections are
-                // closed.
+                // A source that fails to open is skipped; _errors is cleared for each source and
+                // put back after it, so the remaining sources still run.
                 if (!_cancel & !_errors)
                 {
                     try
@@ -232,6 +234,7 @@ namespace sync
                     AddToLog("Closed right connection failed: " + exc.Message);
                 }
                 #endregion
+                _errors = _errors | preverrors;
             }
 
             _endtime = DateTime.Now;
@@ -696,7 +699,7 @@ namespace sync
                                     // The first exception's message is logged, not the reason the
                                     // retry failed.
                                     AddToLog("[Copy to Source] [FAILED] " + x.leftfullname + " : " + exc.Message);
-                                    _errors = true;
+                                    _errors = _errors | !_cancel;
                                     x.synced = false;
                                 }
                             }
@@ -726,7 +729,7 @@ namespace sync
                                 catch (Exception exc2)
                                 {
                                     AddToLog("[Copy to Target] [FAILED] " + x.rightfullname + " : " + exc.Message);
-                                    _errors = true;
+                                    _errors = _errors | !_cancel;
                                     x.synced = false;
                                 }
                             }
@@ -966,14 +969,29 @@ namespace sync
             }
         }
 
+        private void CancelCopy(IConnection destination, string fullname, bool moved)
+        {
+            if (moved)
+            {
+                try
+                {
+                    destination.Rename(ConvertPath(_backupdir + fullname, destination.DirectorySeperator), ConvertPath(fullname, destination.DirectorySeperator));
+                }
+                catch
+                {
+                }
+            }
+            throw new Exception("Copy cancelled");
+        }
+
         /// <summary>
         /// Copies one file from source to destination, streaming it through the buffer. On failure
-        /// it throws, and on cancel it returns without throwing. With SavePrevious it keeps the
-        /// replaced file in the backup folder.
+        /// or cancel it throws. With SavePrevious it keeps the replaced file in the backup folder.
         /// </summary>
         private void Copy(ref IConnection source, ref IConnection destination, ref ISyncNode file, bool toleft)
         {
             bool operror = false;
+            bool moved = false;
 
             // Without SafeCopy the existing destination file is moved to the backup folder, or
             // deleted, before the upload, because the upload writes straight to the real name.
@@ -996,6 +1014,7 @@ namespace sync
                             }
 
                             destination.Rename(ConvertPath(file.leftfullname, destination.DirectorySeperator), ConvertPath(_backupdir + file.leftfullname, destination.DirectorySeperator));
+                            moved = true;
                         }
                         catch
                         {
@@ -1034,6 +1053,7 @@ namespace sync
                             }
 
                             destination.Rename(ConvertPath(file.rightfullname, destination.DirectorySeperator), ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator));
+                            moved = true;
                         }
                         catch
                         {
@@ -1061,7 +1081,7 @@ namespace sync
             }
 
             if (_cancel)
-                return;
+                CancelCopy(destination, toleft ? file.leftfullname : file.rightfullname, moved);
 
             FileInformation finfo;
 
@@ -1113,7 +1133,7 @@ namespace sync
             }
 
             if (_cancel)
-                return;
+                CancelCopy(destination, toleft ? file.leftfullname : file.rightfullname, moved);
 
             Stream sourcestream;
             try
@@ -1204,8 +1224,7 @@ namespace sync
             }
 
             // On cancel the streams are closed and the saved previous file is restored, and then
-            // the method returns without an exception, so cancellation is never logged as a
-            // failure.
+            // the cancel is raised, so the file is logged as failed and not as copied.
             if (operror | _cancel)
             {
                 if (_cancel)
@@ -1260,7 +1279,7 @@ namespace sync
                 }
 
                 if (_cancel)
-                    return;
+                    throw new Exception("Copy cancelled");
                 else
                     throw new Exception("Error getting target file stream");
             }
@@ -1321,6 +1340,7 @@ namespace sync
             }
             catch
             {
+                operror = true;
             }
 
             try
@@ -1329,6 +1349,7 @@ namespace sync
             }
             catch
             {
+                operror = true;
             }
 
             try
@@ -1345,6 +1366,7 @@ namespace sync
             }
             catch
             {
+                operror = true;
             }
 
             try
@@ -1416,7 +1438,7 @@ namespace sync
                 }
 
                 if (_cancel)
-                    return;
+                    throw new Exception("Copy cancelled");
                 else
                     throw new Exception("Error during copy process");
             }

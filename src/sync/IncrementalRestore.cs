@@ -587,7 +587,7 @@ namespace sync
 								if (notservererr)
 								{
 									AddToLog("[Copy to Target] [FAILED] " + node.rightfullname);
-									_errors = true;
+									_errors = _errors | !_cancel;
 									node.synced = false;
 								}
 								else
@@ -619,7 +619,7 @@ namespace sync
 										catch (Exception e2)
 										{
 											AddToLog("[Copy to Target] [FAILED] " + node.rightfullname + " : " + e2.Message);
-											_errors = true;
+											_errors = _errors | !_cancel;
 											node.synced = false;
 										}
 									}
@@ -1008,7 +1008,7 @@ namespace sync
 				}
 				if (_cancel)
 				{
-					return;
+					throw new Exception("Copy cancelled");
 				}
 				throw new Exception("Error getting target file stream");
 			}
@@ -1055,6 +1055,7 @@ namespace sync
 			}
 			catch (Exception e)
 			{
+				hasErr = true;
 			}
 			try
 			{
@@ -1062,6 +1063,7 @@ namespace sync
 			}
 			catch (Exception e)
 			{
+				hasErr = true;
 			}
 			try
 			{
@@ -1076,6 +1078,7 @@ namespace sync
 			}
 			catch (Exception e)
 			{
+				hasErr = true;
 			}
 			try
 			{
@@ -1084,7 +1087,7 @@ namespace sync
 			catch (Exception e)
 			{
 			}
-			// A cancelled copy returns without an exception, so the caller logs it as OK.
+			// A cancelled copy is raised as well, so the caller logs it as failed.
 			if (hasErr | _cancel)
 			{
 				// Rollback
@@ -1121,7 +1124,7 @@ namespace sync
 				}
 				if (_cancel)
 				{
-					return;
+					throw new Exception("Copy cancelled");
 				}
 				throw new Exception("Error during copy process");
 			}

@@ -423,9 +423,14 @@ namespace sync
                 state = new BackupState(ref _tree, _backupindex);
             }
 
+            // Errors before the sources (opening the target, reading the previous state) skip
+            // them all; an error in one source doesn't skip the next.
+            bool openerrors = _errors;
             // Go through every source connection
             for (int connectionindex = 0; connectionindex <= _task.SourceCount - 1 & !_cancel; connectionindex += 1)
             {
+                bool preverrors = _errors;
+                _errors = openerrors;
                 // Get current left connection
                 _leftcon = _task[connectionindex].GetConnection();
                 // Locked files are copied through a shadow copy only for local sources. The
@@ -502,6 +507,7 @@ namespace sync
                 AddToLog("");
                 if (!_cancel & !_errors)
                     current.action = ISyncNode.SyncAction.Done;
+                _errors = _errors | preverrors;
             }
             // The root is cleared so the state file and index are written at the top of the
             // archive, not inside the last source's folder.
@@ -529,7 +535,9 @@ namespace sync
             }
             catch (Exception ex)
             {
+                // The archive is written out on close, so a failed close is a failed backup.
                 AddToLog("Closed right connection failed: " + ex.Message);
+                _errors = true;
             }
 
             // Close all left connections
@@ -743,7 +751,9 @@ namespace sync
             }
             catch (Exception ex)
             {
+                // The archive is written out on close, so a failed close is a failed backup.
                 AddToLog("Closed right connection failed: " + ex.Message);
+                _errors = true;
             }
 
             // Close source connection
@@ -1015,7 +1025,7 @@ namespace sync
                                 catch (Exception ex2)
                                 {
                                     AddToLog("[Copy to Source] [FAILED] " + file.leftfullname + " : " + ex2.Message);
-                                    _errors = true;
+                                    _errors = _errors | !_cancel;
                                     file.synced = false;
                                 }
                             }
@@ -1060,7 +1070,7 @@ namespace sync
                                 catch (Exception ex2)
                                 {
                                     AddToLog("[Copy to Target] [FAILED] " + file.rightfullname + " : " + ex2.Message);
-                                    _errors = true;
+                                    _errors = _errors | !_cancel;
                                     file.synced = false;
                                     // If the copy failed, then restore the previous one
                                     if (prevstate != null)
@@ -1320,7 +1330,7 @@ namespace sync
             if (saveerror)
                 throw new Exception("Error saving previous file");
             if (_cancel)
-                return;
+                throw new Exception("Copy cancelled");
 
             FileInformation finfo_source;
             if (toleft)
@@ -1368,7 +1378,9 @@ namespace sync
                     // The callbacks report the file being opened and the byte progress to the
                     // form.
                     var tmp_upload = new UploadSource(finfo_source, ref OnOpen, ref OnRead);
-                    destination.Upload(finfo_source, ref tmp_upload, ConvertPath(file.rightfullname, destination.DirectorySeperator));
+                    // False means the source file is gone, and that fails the copy.
+                    if (!destination.Upload(finfo_source, ref tmp_upload, ConvertPath(file.rightfullname, destination.DirectorySeperator)))
+                        throw new Exception("Source file not found");
                 }
                 catch (Exception ex)
                 {

@@ -169,25 +169,26 @@ namespace sync
             get { return _rightname; }
         }
 
-        // The path of the node below the tree's root, "" for the root itself.
+        // The path of the node below its root folder, "" for a root: the tree's root, or in a task
+        // of several sources each source's node, whose names are empty as the walked roots' are.
         private string LeftPath
         {
-            get { return _parent == null ? "" : _parent.LeftPath + "\\" + _leftname; }
+            get { return _parent == null || _leftname == "" ? "" : _parent.LeftPath + "\\" + _leftname; }
         }
 
         private string RightPath
         {
-            get { return _parent == null ? "" : _parent.RightPath + "\\" + _rightname; }
+            get { return _parent == null || _rightname == "" ? "" : _parent.RightPath + "\\" + _rightname; }
         }
 
         public string leftfullname
         {
-            get { return _parent == null ? "\\" : LeftPath; }
+            get { return _parent == null || _leftname == "" ? "\\" : LeftPath; }
         }
 
         public string rightfullname
         {
-            get { return _parent == null ? "\\" : RightPath; }
+            get { return _parent == null || _rightname == "" ? "\\" : RightPath; }
         }
 
         /// <summary>

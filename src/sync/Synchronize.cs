@@ -165,6 +165,9 @@ namespace sync
             // closed at the end of the pass.
             while (i < _task.SourceCount && !_cancel)
             {
+                // Errors of an earlier source don't skip this one; they count again after it.
+                bool preverrors = _errors;
+                _errors = false;
                 _leftcon = _task[i].GetConnection();
 
                 // mount shadows if needed
@@ -290,6 +293,7 @@ namespace sync
                     AddToLog("Closed right connection failed: " + ex.Message);
                 }
 
+                _errors = _errors | preverrors;
                 i++;
             }
 
@@ -825,7 +829,7 @@ namespace sync
                                         // The message reported is the one from the first failed
                                         // attempt.
                                         AddToLog("[Copy to Source] [FAILED] " + file.leftfullname + " : " + ex.Message);
-                                        _errors = true;
+                                        _errors = _errors | !_cancel;
                                         file.synced = false;
                                     }
                                 }
@@ -860,7 +864,7 @@ namespace sync
                                     catch (Exception ex1)
                                     {
                                         AddToLog("[Copy to Target] [FAILED] " + file.rightfullname + " : " + ex1.Message);
-                                        _errors = true;
+                                        _errors = _errors | !_cancel;
                                         file.synced = false;
                                     }
                                 }
@@ -1108,6 +1112,21 @@ namespace sync
             }
         }
 
+        private void CancelCopy(IConnection destination, string fullname, bool moved)
+        {
+            if (moved)
+            {
+                try
+                {
+                    destination.Rename(ConvertPath(_backupdir + fullname, destination.DirectorySeperator), ConvertPath(fullname, destination.DirectorySeperator));
+                }
+                catch (Exception ex)
+                {
+                }
+            }
+            throw new Exception("Copy cancelled");
+        }
+
         private void Copy(ref IConnection source, ref IConnection destination, ref ISyncNode file, bool toleft)
         {
             bool hasfailed = false;
@@ -1198,7 +1217,7 @@ namespace sync
 
             if (_cancel)
             {
-                return;
+                CancelCopy(destination, toleft ? file.leftfullname : file.rightfullname, !_config.SafeCopy & _config.SavePrevious & (toleft ? file.leftexists : file.rightexists));
             }
 
             // download from source
@@ -1257,7 +1276,7 @@ namespace sync
 
             if (_cancel)
             {
-                return;
+                CancelCopy(destination, toleft ? file.leftfullname : file.rightfullname, !_config.SafeCopy & _config.SavePrevious & (toleft ? file.leftexists : file.rightexists));
             }
 
             System.IO.Stream downloadstream;
@@ -1417,11 +1436,10 @@ namespace sync
                 {
                 }
 
-                // A cancel returns quietly. Only a real failure is raised to the caller and logged
-                // as FAILED.
+                // A cancel is raised as "Copy cancelled", so the caller logs the file as FAILED.
                 if (_cancel)
                 {
-                    return;
+                    throw new Exception("Copy cancelled");
                 }
 
                 throw new Exception("Error getting target file stream");
@@ -1488,6 +1506,7 @@ namespace sync
             }
             catch (Exception ex16)
             {
+                hasfailed = true;
             }
 
             try
@@ -1496,6 +1515,7 @@ namespace sync
             }
             catch (Exception ex17)
             {
+                hasfailed = true;
             }
 
             try
@@ -1514,6 +1534,7 @@ namespace sync
             }
             catch (Exception ex28)
             {
+                hasfailed = true;
             }
 
             try
@@ -1579,7 +1600,7 @@ namespace sync
 
                 if (_cancel)
                 {
-                    return;
+                    throw new Exception("Copy cancelled");
                 }
 
                 throw new Exception("Error during copy process");

@@ -861,7 +861,7 @@ namespace sync
 									catch (Exception ex1)
 									{
 										AddToLog("[Copy to Target] [FAILED] " + file.rightfullname + " : " + ex.Message);
-										_errors = true;
+										_errors = _errors | !_cancel;
 										file.synced = false;
 									}
 								}
@@ -1269,11 +1269,10 @@ namespace sync
 				catch (Exception ex)
 				{
 				}
-				// A cancel returns quietly and is not reported as a failure. The caller still logs
-				// the file as copied and sets it as synced.
+				// A cancel is raised too, so the caller logs the file as failed, not as copied.
 				if (_cancel)
 				{
-					return;
+					throw new Exception("Copy cancelled");
 				}
 				else
 				{
@@ -1316,6 +1315,7 @@ namespace sync
 			}
 			catch (Exception ex)
 			{
+				copyFailed = true;
 			}
 
 			try
@@ -1325,6 +1325,7 @@ namespace sync
 			}
 			catch (Exception ex)
 			{
+				copyFailed = true;
 			}
 			try
 			{
@@ -1341,6 +1342,7 @@ namespace sync
 			}
 			catch (Exception ex)
 			{
+				copyFailed = true;
 			}
 			try
 			{
@@ -1390,7 +1392,7 @@ namespace sync
 
 				if (_cancel)
 				{
-					return;
+					throw new Exception("Copy cancelled");
 				}
 				else
 				{
@@ -1430,8 +1432,7 @@ namespace sync
 				}
 			}
 
-			// The node is set as present on the target only after every path has succeeded,
-			// including a canceled copy that returned earlier without throwing.
+			// The node is set as present on the target only after every path has succeeded.
 			file.rightexists = true;
 			file.set_rightsize(false, info.Size);
 		}

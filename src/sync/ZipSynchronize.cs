@@ -260,7 +260,8 @@ namespace sync
             AddToLog("--- Task started " + DateAndTime.Now + " ---");
             AddToLog("");
             // The archive is opened once for all sources. If it fails to open, _errors stays set
-            // and every source loop below skips recursivesync.
+            // and every source loop below skips recursivesync; an error in one source doesn't
+            // skip the next.
             _rightcon = (ZipConnection)_task.Target.GetConnection();
             int i;
             if (_cancel == false & _errors == false)
@@ -280,6 +281,7 @@ namespace sync
                 }
             }
 
+            bool openerrors = _errors;
             var loopTo = _task.SourceCount - 1;
             for (i = 0; i <= loopTo; i++)
             {
@@ -287,6 +289,9 @@ namespace sync
                 {
                     break;
                 }
+
+                bool preverrors = _errors;
+                _errors = openerrors;
 
                 _leftcon = _task[i].GetConnection();
                 if (_config.CopyLockedFiles == true)
@@ -360,8 +365,8 @@ namespace sync
                         }
                 }
 
-                // Both conditions are checked again for every source, so one failed open stops all
-                // later sources as well.
+                // Both conditions are checked again for every source; _errors holds this
+                // source's errors here, and the earlier ones are put back after it.
                 if (_cancel == false & _errors == false)
                     recursivesync(ref n);
                 AddToLog("");
@@ -369,6 +374,8 @@ namespace sync
                 {
                     n.action = ISyncNode.SyncAction.Done;
                 }
+
+                _errors = _errors | preverrors;
             }
 
             try
@@ -382,7 +389,9 @@ namespace sync
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
+                // The archive is written out on close, so a failed close is a failed backup.
                 AddToLog("Closed right connection failed: " + ex.Message);
+                _errors = true;
                 ProjectData.ClearProjectError();
             }
 
@@ -553,7 +562,9 @@ namespace sync
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
+                // The archive is written out on close, so a failed close is a failed backup.
                 AddToLog("Closed right connection failed: " + ex.Message);
+                _errors = true;
                 ProjectData.ClearProjectError();
             }
 
@@ -953,7 +964,7 @@ namespace sync
                                         ProjectData.SetProjectError(ex2);
                                         System.Exception ex3 = ex2;
                                         AddToLog("[Copy to Source] [FAILED] " + n.leftfullname + " : " + ex3.Message);
-                                        _errors = true;
+                                        _errors = _errors | !_cancel;
                                         n.synced = false;
                                         ProjectData.ClearProjectError();
                                     }
@@ -1003,7 +1014,7 @@ namespace sync
                                         ProjectData.SetProjectError(ex2);
                                         System.Exception ex3 = ex2;
                                         AddToLog("[Copy to Target] [FAILED] " + n.rightfullname + " : " + ex3.Message);
-                                        _errors = true;
+                                        _errors = _errors | !_cancel;
                                         n.synced = false;
                                         ProjectData.ClearProjectError();
                                     }
@@ -1279,10 +1290,11 @@ namespace sync
             }
 
             // Cancel is checked after the old copy has been moved aside, so a cancelled copy can
-            // leave the file only in the backup folder.
+            // leave the file only in the backup folder. The cancel is raised so the file is not
+            // logged as copied.
             if (_cancel == true)
             {
-                return;
+                throw new Exception("Copy cancelled");
             }
 
             if (toleft)
@@ -1338,7 +1350,9 @@ namespace sync
                     // The callbacks report the start of the upload as a MoveRight status and
                     // report byte progress as copy status.
                     var usource = new UploadSource(f, ref openCallback, ref readCallback);
-                    destination.Upload(f, ref usource, ConvertPath(file.rightfullname, destination.DirectorySeperator));
+                    // False means the source file is gone, and that fails the copy.
+                    if (!destination.Upload(f, ref usource, ConvertPath(file.rightfullname, destination.DirectorySeperator)))
+                        throw new Exception("Source file not found");
                 }
                 catch (Exception ex)
                 {

@@ -119,5 +119,41 @@ namespace sync.Tests
                 Assert.Equal(2, state.GetFile("c.txt").Index);
             }
         }
+
+        [Theory]
+        [InlineData(TaskInfo.TaskMethod.BackupCopy)]
+        [InlineData(TaskInfo.TaskMethod.BackupZip)]
+        [InlineData(TaskInfo.TaskMethod.BackupIncremental)]
+        public void AFileOfOneSourceGoneBeforeTheRunLeavesTheNextSourceBackedUp(TaskInfo.TaskMethod method)
+        {
+            using (Folders f = new Folders())
+            {
+                string left = f.Dir("left"), more = f.Dir("more"), folder = f.Dir("backups");
+                f.Write("left/a.txt", "alpha", Old);
+                f.Write("more/c.txt", "charlie", Old);
+                Task task = f.NewTask(method, left, folder);
+                task.SourceList.Add(Folders.Local(more));
+                if (method == TaskInfo.TaskMethod.BackupZip)
+                    task.Target = Zip(Path.Combine(folder, "backup.zip"));
+                string c = "(1) " + task[1].FolderName + "/c.txt";
+
+                Assert.True(Folders.Backup(ref task, () => File.Delete(Path.Combine(left, "a.txt"))));
+
+                if (method == TaskInfo.TaskMethod.BackupCopy)
+                {
+                    Assert.Equal("charlie", File.ReadAllText(Path.Combine(folder, c)));
+                    return;
+                }
+                string archive = Directory.GetFiles(folder).Single();
+                System.Console.WriteLine("DBG " + archive + " " + new FileInfo(archive).Length + File.ReadAllText(task.LogFile));
+                Assert.Equal(new[] { c + " charlie" }, Entries(archive));
+                if (method == TaskInfo.TaskMethod.BackupIncremental)
+                {
+                    BackupState state = new ZipConnection(archive, "/").GetBackupState();
+                    Assert.Null(state.GetFolder("(0) " + task[0].FolderName).GetFile("a.txt"));
+                    Assert.NotNull(state.GetFolder("(1) " + task[1].FolderName).GetFile("c.txt"));
+                }
+            }
+        }
     }
 }

@@ -60,11 +60,12 @@ namespace sync.Tests
 
         /// <summary>
         /// Backs the task up with the engine BackupPanel picks for its method, after analysing
-        /// the sources; true when the run had errors.
+        /// the sources and making the given change; true when the run had errors.
         /// </summary>
-        public static bool Backup(ref Task task)
+        public static bool Backup(ref Task task, Action afterAnalysis = null)
         {
             Xunit.Assert.True(new BackupAnalyse(ref task).Analyse());
+            afterAnalysis?.Invoke();
             ISynchronize engine;
             if (task.MethodType == TaskInfo.TaskMethod.BackupCopy)
                 engine = new BackupSynchronize(ref task, false);

@@ -143,5 +143,44 @@ namespace sync.Tests
                 Assert.Equal(TaskInfo.TaskState.CompleteWithErrors, task.Info.State);
             }
         }
+
+        [Fact]
+        public void AFileOfOneSourceThatCantBeWrittenLeavesTheNextSourceSynced()
+        {
+            using (Folders f = new Folders())
+            {
+                string left = f.Dir("left"), more = f.Dir("more"), right = f.Dir("right");
+                f.Write("left/blocked.txt", "can't go", New);
+                f.Write("more/c.txt", "charlie", New);
+                Task task = f.NewTask(TaskInfo.TaskMethod.OnewayUpdate, left, right);
+                task.SourceList.Add(Folders.Local(more));
+                f.Dir("right/(0) " + task[0].FolderName + "/blocked.txt");
+
+                Assert.True(Run(ref task));
+
+                Assert.Equal("charlie", File.ReadAllText(Path.Combine(right, "(1) " + task[1].FolderName, "c.txt")));
+                Assert.Equal(TaskInfo.TaskState.CompleteWithErrors, task.Info.State);
+            }
+        }
+
+        [Fact]
+        public void ACopyCancelledOnItsWayIsNotLoggedAsCopied()
+        {
+            using (Folders f = new Folders())
+            {
+                string left = f.Dir("left"), right = f.Dir("right");
+                f.Write("left/a.txt", "alpha", New);
+                Task task = f.NewTask(TaskInfo.TaskMethod.OnewayUpdate, left, right);
+                Assert.True(new Analyse(ref task).db());
+                Synchronize sync = new Synchronize(ref task, false);
+                sync.CopyStatusChange += (done, total, added) => sync.Cancel();
+
+                Assert.False(sync.Sync());
+
+                Assert.False(task.Tree.childfiles["a.txt"].synced);
+                Assert.False(File.Exists(Path.Combine(right, "a.txt")));
+                Assert.DoesNotContain("[OK] \\a.txt", File.ReadAllText(task.LogFile));
+            }
+        }
     }
 }
