@@ -1130,6 +1130,7 @@ namespace sync
         private void Copy(ref IConnection source, ref IConnection destination, ref ISyncNode file, bool toleft)
         {
             bool hasfailed = false;
+            bool moved = false;
 
             // save current
             if (!_config.SafeCopy)
@@ -1153,6 +1154,7 @@ namespace sync
                             }
 
                             destination.Rename(ConvertPath(file.leftfullname, destination.DirectorySeperator), ConvertPath(_backupdir + file.leftfullname, destination.DirectorySeperator));
+                            moved = true;
                         }
 
                         catch (Exception ex)
@@ -1190,6 +1192,7 @@ namespace sync
                             }
 
                             destination.Rename(ConvertPath(file.rightfullname, destination.DirectorySeperator), ConvertPath(_backupdir + file.rightfullname, destination.DirectorySeperator));
+                            moved = true;
                         }
                         catch (Exception ex2)
                         {
@@ -1217,7 +1220,7 @@ namespace sync
 
             if (_cancel)
             {
-                CancelCopy(destination, toleft ? file.leftfullname : file.rightfullname, !_config.SafeCopy & _config.SavePrevious & (toleft ? file.leftexists : file.rightexists));
+                CancelCopy(destination, toleft ? file.leftfullname : file.rightfullname, moved);
             }
 
             // download from source
@@ -1276,7 +1279,7 @@ namespace sync
 
             if (_cancel)
             {
-                CancelCopy(destination, toleft ? file.leftfullname : file.rightfullname, !_config.SafeCopy & _config.SavePrevious & (toleft ? file.leftexists : file.rightexists));
+                CancelCopy(destination, toleft ? file.leftfullname : file.rightfullname, moved);
             }
 
             System.IO.Stream downloadstream;
