@@ -8,8 +8,8 @@ namespace sync
     /// <summary>
     /// Runs a backup task in which every node action is carried out through two connections: left
     /// is the source and right is the target. It keeps the run statistics and a log text, and
-    /// _errors, once set, stays set for the whole run; an error in one source doesn't skip the
-    /// next.
+    /// _errors ends the run set if any source had an error; an error in one source doesn't skip
+    /// the next.
     /// </summary>
     public class BackupSynchronize : ISynchronize
     {
